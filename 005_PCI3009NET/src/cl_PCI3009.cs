@@ -1058,12 +1058,12 @@ namespace PCI3009_NET
         /// <summary>
         /// This needs no handle and can be called before any board is opened.
         /// </summary>
-        public int i_GetDLLVersion(out UInt32 version)
+        public int i_GetDLLVersion(ref UInt32 version)
         {
             return i_PCI3009_GetDLLVersion(out version);
         }
 
-        public int i_GetDeviceDriverVersion(out UInt32 version)
+        public int i_GetDeviceDriverVersion(ref UInt32 version)
         {
             return i_PCI3009_GetDeviceDriverVersion(this.dw_BoardHandle, out version);
         }
@@ -1072,7 +1072,7 @@ namespace PCI3009_NET
         /// This needs no handle, so it can be called before opening to learn how many boards the
         /// driver sees.
         /// </summary>
-        public int i_GetNumberOfBoards(out byte numberOfBoards)
+        public int i_GetNumberOfBoards(ref byte numberOfBoards)
         {
             return i_PCI3009_GetNumberOfBoards(out numberOfBoards);
         }
@@ -1086,16 +1086,16 @@ namespace PCI3009_NET
                 byte b_BoardIndex,
                 UInt32 dw_IdentifierStringSize,
                 byte[] pc_Identifier,
-                out UInt32 pdw_UINumber,
-                out UInt32 pdw_DeviceNumber,
-                out UInt32 pdw_BusNumber,
-                out UInt32 pdw_BaseAddress0,
-                out UInt32 pdw_BaseAddress1,
-                out UInt32 pdw_BaseAddress2,
-                out UInt32 pdw_BaseAddress3,
-                out byte pb_Interrupt,
-                out UInt32 pdw_ModuleConfiguration,
-                out UInt32 pdw_Revision )
+                ref UInt32 pdw_UINumber,
+                ref UInt32 pdw_DeviceNumber,
+                ref UInt32 pdw_BusNumber,
+                ref UInt32 pdw_BaseAddress0,
+                ref UInt32 pdw_BaseAddress1,
+                ref UInt32 pdw_BaseAddress2,
+                ref UInt32 pdw_BaseAddress3,
+                ref byte pb_Interrupt,
+                ref UInt32 pdw_ModuleConfiguration,
+                ref UInt32 pdw_Revision )
         {
                 return i_PCI3009_GetBoardInformation(b_BoardIndex,
                 dw_IdentifierStringSize,

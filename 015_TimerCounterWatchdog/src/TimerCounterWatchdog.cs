@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using PCI3009_NET;
 
@@ -77,12 +78,13 @@ namespace TimerCounterWatchdog
         }
 
         /// <summary>
-        /// Enum.GetValues orders members by value, not by declaration, so the index counts from the
-        /// smallest value. An index past the last member, or -1 from an empty selection, throws.
+        /// The members are taken in declaration order, which is the order of the combo entries, so
+        /// an index gives the member its entry names. An index past the last member, or -1 from an
+        /// empty selection, throws.
         /// </summary>
         private long getEnumValue<T>(int index) 
         {
-            return Convert.ToInt64(((T[])Enum.GetValues(typeof(T)))[index]);
+            return Convert.ToInt64(typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static)[index].GetValue(null));
         }
 
         private void timerDisplayTimer_Tick(object sender, EventArgs e)
@@ -114,6 +116,43 @@ namespace TimerCounterWatchdog
                 // The channel combo must keep exactly three entries to stay inside
                 // interruptCounter.
                 timerInterruptCounterLabel.Text = interruptCounter[timerCounterWatchdogComboBox.SelectedIndex].ToString();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+        }
+
+        private void startButton_Click(object sender, EventArgs e)
+        {
+            initGroupBox.Enabled = false;
+            startButton.Enabled = false;
+            stopButton.Enabled = true;
+            triggerButton.Enabled = true;
+
+            int retVal = 0;
+            try
+            {
+                if (interruptCheckBox.Checked == true)
+                {
+                    retVal = _board.i_SetBoardIntRoutine();
+                    if (retVal != 0)
+                        throw new Exception("i_SetBoardIntRoutine: Error = " + retVal);
+                }
+
+                retVal = _board.i_TmrCptWatInit((byte)timerCounterWatchdogComboBox.SelectedIndex,
+                    getEnumValue<Functionality>(modeComboBox.SelectedIndex), (long)reloadValueUP.Value,
+                    (byte)timeBaseComboBox.SelectedIndex, getEnumValue<Output>(outputActionComboBox.SelectedIndex),
+                    (byte)(interruptCheckBox.Checked ? 1 : 0));
+                if (retVal != 0)
+                    throw new Exception("i_TmrCptWatInit: Error = " + retVal);
+
+                retVal = _board.i_TmrCptWatEnable((byte)timerCounterWatchdogComboBox.SelectedIndex);
+                if (retVal != 0)
+                    throw new Exception("i_TmrCptWatEnable: Error = " + retVal);
+
+                // Polling starts once the channel runs.
+                timerDisplayTimer.Start();
             }
             catch (Exception ex)
             {

@@ -245,10 +245,11 @@ namespace Utils
                 ModuleConfiguration = 0;
                 Revision = 0;
 
-                // b_BoardIndex is never incremented, so each pass queries board 0. Each pass also
-                // asks the user to open a board and reads the driver version.
+                // Each pass queries board i. Each pass also asks the user to open a board and
+                // reads the driver version.
                 for (Int32 i = 0; i < b_NumberOfBoards; i++)
                 {
+                    b_BoardIndex = (Byte)i;
                     iReturnValue = PCI3009.i_GetBoardInformation(b_BoardIndex,
                                                                 Size,
                                                                 Identifier,

@@ -217,10 +217,11 @@ namespace Utils
                 dw_ModuleConfiguration = 0;
                 dw_Revision = 0;
 
-                // b_BoardIndex stays 0 on every pass, so each pass reads the information of board
-                // 0. Each pass also asks which board to open and opens it.
+                // Each pass reads the information of board i. Each pass also asks which board to
+                // open and opens it.
                 for (i = 0; i < b_NumberOfBoards; i++)
                 {
+                    b_BoardIndex = (byte)i;
                     i_Error = PCI3009.i_GetBoardInformation(b_BoardIndex,
                                                      dw_Length,
                                                      par_Identifier,

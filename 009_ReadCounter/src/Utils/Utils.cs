@@ -178,6 +178,7 @@ namespace Utils
 
                 for (int indexBoard = 0; indexBoard < nbOfBoards; indexBoard++)
                 {
+                    index = (byte)indexBoard;
                     error = PCI3009.i_GetBoardInformation(index, identiferMaximumSize, boardIdentifier, ref UINumber, ref devicenumber,
                         ref busNumber, ref baseAddress0, ref baseAddress1, ref baseAddress2, ref baseAddress3,
                         ref interruptLine, ref moduleConfiguration, ref revision);

@@ -11,7 +11,7 @@ namespace Set1AnalogOutput
         static void Main(string[] args)
         {
             int i_ReturnCode = 0;
-            byte user_Choice = 0; // exit or not
+            byte user_Choice = 1; // 1: close the board before exiting
             byte channelToset = 0;
             int voltageToSet = 0;
             String userInput;

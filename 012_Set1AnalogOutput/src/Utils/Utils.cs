@@ -231,6 +231,7 @@ namespace Utils
                 // listed board.
                 for (int i = 0; i < ub_NumberOfBoards; i++)
                 {
+                    ub_BoardIndex = (byte)i;
                     i_ReturnCode = PCI3009.i_GetBoardInformation(ub_BoardIndex,
                         ul_Size,
                         ub_Identifier,

@@ -50,7 +50,7 @@ namespace Chrono
 
             // The driver reports the interval it actually applied in realTimingInterval, which may
             // differ from the requested one.
-            ret = PCI3009.i_InitChrono(chronoMode, timingUnit, timingInterval, out realTimingInterval);
+            ret = PCI3009.i_InitChrono(chronoMode, timingUnit, timingInterval, ref realTimingInterval);
             if(ret != 0)
             {
                 throw new System.Exception("\ni_InitChrono error = " + ret);

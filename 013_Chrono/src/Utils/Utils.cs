@@ -152,7 +152,7 @@ namespace Utils
             try
             {
                 // Read the dll version
-                int ret = PCI3009.i_GetDLLVersion(out version);
+                int ret = PCI3009.i_GetDLLVersion(ref version);
                 if (ret != 0)
                 { 
                     throw new System.Exception("i_PCI3009_GetDLLVersion error " + ret);
@@ -162,7 +162,7 @@ namespace Utils
                 Console.WriteLine("\nDLL version: \t\t" + ((version >> 16) & 0xffff).ToString("X4") + "-" + (version & 0xffff).ToString("X4"));            
 
                 /*aPCI3009GetNumberOfBoards récupération du nombre de boards connectées*/
-                ret = PCI3009.i_GetNumberOfBoards(out nbBoard);
+                ret = PCI3009.i_GetNumberOfBoards(ref nbBoard);
 
                 if(ret != 0)
                 {
@@ -200,16 +200,16 @@ namespace Utils
                     ret = PCI3009.i_GetBoardInformation(  boardIndex
                                                         , whichInfo
                                                         , boardID
-                                                        , out UI_Nr
-                                                        , out device_Nr
-                                                        , out bus_Nr
-                                                        , out baseAddr0
-                                                        , out baseAddr1
-                                                        , out baseAddr2
-                                                        , out baseAddr3
-                                                        , out interruptLine
-                                                        , out moduleConfig
-                                                        , out revision);
+                                                        , ref UI_Nr
+                                                        , ref device_Nr
+                                                        , ref bus_Nr
+                                                        , ref baseAddr0
+                                                        , ref baseAddr1
+                                                        , ref baseAddr2
+                                                        , ref baseAddr3
+                                                        , ref interruptLine
+                                                        , ref moduleConfig
+                                                        , ref revision);
 
                     if (ret != 0)
                     {
@@ -261,7 +261,7 @@ namespace Utils
                     }
 
                     /*Lecture de la version du driver*/
-                    ret = PCI3009.i_GetDeviceDriverVersion(out version);
+                    ret = PCI3009.i_GetDeviceDriverVersion(ref version);
                     if(ret != 0)
                     {
                         throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + ret);
