@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using PCI3009_NET;
 
 namespace PCI3009.Tests
 {
@@ -21,18 +22,34 @@ namespace PCI3009.Tests
             File.WriteAllText(Signals, signals);
         }
 
+        /// <summary>
+        /// Opens board 0 in this process, as the programs do through cl_PCI3009, on this board's
+        /// signals and outputs files; Dispose closes it.
+        /// </summary>
+        public cl_PCI3009 Open()
+        {
+            Environment.SetEnvironmentVariable("PCI3009_SIGNALS", Signals);
+            Environment.SetEnvironmentVariable("PCI3009_OUTPUTS", OutputsFile);
+            card = new cl_PCI3009();
+            if (card.i_OpenBoardViaIndex(0) != 0)
+                throw new InvalidOperationException("board 0 did not open");
+            return card;
+        }
+
+        cl_PCI3009 card;
+
         public string Outputs { get { return File.Exists(OutputsFile) ? File.ReadAllText(OutputsFile) : ""; } }
 
         /// <summary>
         /// Starts the program with the typed lines. With a terminal the program runs on a
-        /// pseudo-terminal (script), so that its key checks see the keys typed; keyAfterMs types a
-        /// key that long after the lines.
+        /// pseudo-terminal (script), so that its key checks see keys: the lines are typed one by
+        /// one, then keyAfterMs later a key is pressed every half second until the program ends.
         /// </summary>
-        public string Run(string exe, string input, bool terminal = false, int keyAfterMs = 0, int timeoutMs = 60000)
+        public string Run(string exe, string input, bool terminal = false, int keyAfterMs = 500, int timeoutMs = 60000)
         {
             string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe);
             ProcessStartInfo info = terminal
-                ? new ProcessStartInfo("script", "-qfec \"mono " + program + "\" /dev/null")
+                ? new ProcessStartInfo("script", "-qfec \"stty cols 120 rows 40; mono " + program + "\" /dev/null")
                 : new ProcessStartInfo("mono", "\"" + program + "\"");
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
@@ -44,13 +61,35 @@ namespace PCI3009.Tests
             using (Process p = Process.Start(info))
             {
                 var output = p.StandardOutput.ReadToEndAsync();
-                p.StandardInput.Write(input.Replace("\n", terminal ? "\r" : "\n"));
-                p.StandardInput.Flush();
-                if (keyAfterMs > 0)
+                if (!terminal)
                 {
+                    p.StandardInput.Write(input);
+                    p.StandardInput.Close();
+                }
+                else
+                {
+                    Thread.Sleep(1000);
+                    foreach (string line in input.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                    {
+                        p.StandardInput.Write(line + "\r");
+                        p.StandardInput.Flush();
+                        Thread.Sleep(200);
+                    }
                     Thread.Sleep(keyAfterMs);
-                    p.StandardInput.Write("q");
-                    p.StandardInput.Flush();
+                    DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
+                    try
+                    {
+                        while (!p.HasExited && DateTime.Now < deadline)
+                        {
+                            p.StandardInput.Write("q");
+                            p.StandardInput.Flush();
+                            Thread.Sleep(500);
+                        }
+                    }
+                    catch (IOException)
+                    {
+                        // the program ended between two keys
+                    }
                 }
                 if (!p.WaitForExit(timeoutMs))
                 {
@@ -68,6 +107,8 @@ namespace PCI3009.Tests
 
         public void Dispose()
         {
+            if (card != null)
+                card.i_CloseBoard();
             try { Directory.Delete(Folder, true); } catch (IOException) { }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PCI3009_NET;
 
 namespace AutoRefresh
@@ -144,9 +145,11 @@ namespace AutoRefresh
                         Console.Write("\ni_AnalogInputReadAutoRefreshValueAndCounter: Error = " + Code);
                     }
 
-                    // Convert to float
+                    // Convert to float: each chosen channel takes its own board-channel slot, in
+                    // the order of the channel list.
+                    long[] ChannelRaw = channels.Select(channel => AnalogInputRaw[channel]).ToArray();
                     Code = PCI3009.i_AnalogInputConvertMoreDigitalToRealAnalogValues(countChannels,
-                        channels.ToArray(), AnalogInputRaw, AnalogInputConverted);
+                        channels.ToArray(), ChannelRaw, AnalogInputConverted);
                     if (Code == -1)
                         throw new Exception("\ni_AnalogInputConvertMoreDigitalToRealAnalogValues: The handle parameter of the board is wrong");
                     else if (Code == -2)
@@ -167,9 +170,7 @@ namespace AutoRefresh
                     for (byte i = 0; i < countChannels; i++)
                     {
                         // Both arrays are indexed by list position i and paired with channels[i].
-                        // This assumes raw and converted values line up with the order in the
-                        // channel list.
-                        Console.Write("\nChannel {0} = 0x{1} = {2}V", channels[i], AnalogInputRaw[i], AnalogInputConverted[i].ToString("0.0000"));
+                        Console.Write("\nChannel {0} = 0x{1:X} = {2}V", channels[i], ChannelRaw[i], AnalogInputConverted[i].ToString("0.0000"));
                     }
 
                 }
