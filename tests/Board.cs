@@ -41,62 +41,81 @@ namespace PCI3009.Tests
         public string Outputs { get { return File.Exists(OutputsFile) ? File.ReadAllText(OutputsFile) : ""; } }
 
         /// <summary>
-        /// Starts the program with the typed lines. With a terminal the program runs on a
-        /// pseudo-terminal (script), so that its key checks see keys: the lines are typed one by
-        /// one, then keyAfterMs later a key is pressed every half second until the program ends.
+        /// Starts the program with the typed lines and returns what it printed. With a terminal
+        /// the program runs in tmux, so that its key checks see keys: the lines are typed one by
+        /// one (after a first key when the program waits for one), then keyAfterMs later a key
+        /// is pressed every half second until the program ends; the result is the terminal's
+        /// screen and history.
         /// </summary>
-        public string Run(string exe, string input, bool terminal = false, int keyAfterMs = 500, int timeoutMs = 60000)
+        public string Run(string exe, string input, bool terminal = false, int keyAfterMs = 500, bool firstKey = false, int timeoutMs = 60000)
         {
             string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe);
-            ProcessStartInfo info = terminal
-                ? new ProcessStartInfo("script", "-qfec \"stty cols 120 rows 40; mono " + program + "\" /dev/null")
-                : new ProcessStartInfo("mono", "\"" + program + "\"");
+            if (terminal)
+                return RunInTerminal(program, input, keyAfterMs, firstKey, timeoutMs);
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + program + "\"");
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
             info.WorkingDirectory = Folder;
             info.EnvironmentVariables["PCI3009_SIGNALS"] = Signals;
             info.EnvironmentVariables["PCI3009_OUTPUTS"] = OutputsFile;
-            info.EnvironmentVariables["TERM"] = "xterm";
             using (Process p = Process.Start(info))
             {
                 var output = p.StandardOutput.ReadToEndAsync();
-                if (!terminal)
-                {
-                    p.StandardInput.Write(input);
-                    p.StandardInput.Close();
-                }
-                else
-                {
-                    Thread.Sleep(1000);
-                    foreach (string line in input.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
-                    {
-                        p.StandardInput.Write(line + "\r");
-                        p.StandardInput.Flush();
-                        Thread.Sleep(200);
-                    }
-                    Thread.Sleep(keyAfterMs);
-                    DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
-                    try
-                    {
-                        while (!p.HasExited && DateTime.Now < deadline)
-                        {
-                            p.StandardInput.Write("q");
-                            p.StandardInput.Flush();
-                            Thread.Sleep(500);
-                        }
-                    }
-                    catch (IOException)
-                    {
-                        // the program ended between two keys
-                    }
-                }
+                p.StandardInput.Write(input);
+                p.StandardInput.Close();
                 if (!p.WaitForExit(timeoutMs))
                 {
                     p.Kill();
                     throw new TimeoutException(exe + " did not end; it printed:\n" + Tail(output.Result));
                 }
                 return output.Result;
+            }
+        }
+
+        string RunInTerminal(string program, string input, int keyAfterMs, bool firstKey, int timeoutMs)
+        {
+            Tmux("-f /dev/null start-server \\; set-option -g remain-on-exit on \\; set-option -g history-limit 50000"
+                + " \\; new-session -d -s main -x 120 -y 40 -c '" + Folder + "' "
+                + "'PCI3009_SIGNALS=" + Signals + " PCI3009_OUTPUTS=" + OutputsFile + " mono " + program + "'");
+            try
+            {
+                Thread.Sleep(1000);
+                if (firstKey)
+                    Tmux("send-keys -t main -l x");
+                foreach (string line in input.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    Thread.Sleep(300);
+                    Tmux("send-keys -t main -l '" + line + "' \\; send-keys -t main Enter");
+                }
+                Thread.Sleep(keyAfterMs);
+                DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
+                while (Tmux("display-message -p -t main '#{pane_dead}'").Trim() != "1")
+                {
+                    if (DateTime.Now > deadline)
+                        throw new TimeoutException(program + " did not end; it shows:\n" + Tail(Tmux("capture-pane -p -J -t main")));
+                    Tmux("send-keys -t main -l q");
+                    Thread.Sleep(500);
+                }
+                return Tmux("capture-pane -p -J -S - -t main");
+            }
+            finally
+            {
+                Tmux("kill-server");
+            }
+        }
+
+        /// <summary>Runs a tmux command on this board's own tmux server.</summary>
+        string Tmux(string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("/bin/sh", "-c \"tmux -L " + Path.GetFileName(Folder) + " " + arguments.Replace("\"", "\\\"") + "\"");
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
             }
         }
 

@@ -28,6 +28,7 @@ static struct {
     int boards;
     double ai[16];
     int open_line[16];
+    double counter_rate, strobe_ms;
 } sig;
 
 /* One event for the interrupt routine, delivered by the worker thread outside the lock. */
@@ -56,6 +57,22 @@ struct board {
     uint8_t compare_a_mode[16], compare_b_mode[16];
     double compare_a[16], compare_b[16];
     uint32_t potis[4], saved_potis[4];
+    /* incremental counter: counter_base is the value at counter_time (the 32-bit counter, or
+       the two 16-bit counters), counter_rate the counts/s since then */
+    int counter_init;
+    uint8_t counter_range;
+    uint32_t counter_base[2];
+    uint64_t counter_time;
+    double counter_rate;
+    uint32_t latch[2];
+    uint8_t latch_status[2], strobe_init[2], strobe_level[2], latched_ud, carried[2];
+    int latch_interrupt;
+    uint64_t next_strobe;
+    uint8_t index_init, index_enabled, reference_init, reference_level, source, filter, counter_out;
+    int counter_compare_init, counter_compare_enabled;
+    uint32_t counter_compare_value, compare_last;
+    int frequency_init, frequency_enabled;
+    uint64_t frequency_interval, frequency_start;
 };
 
 static struct board boards[MAX_BOARDS];
@@ -80,6 +97,8 @@ static void load_signals(void)
     int n;
 
     sig.boards = 1;
+    sig.counter_rate = 1000;
+    sig.strobe_ms = 500;
     for (n = 0; n < 16; n++) {
         sig.ai[n] = n * 0.5;
         sig.open_line[n] = 0;
@@ -102,6 +121,10 @@ static void load_signals(void)
             sig.ai[ch] = v[1];
         else if (!strcmp(key, "open") && ch >= 0 && ch < 16)
             sig.open_line[ch] = 1;
+        else if (!strcmp(key, "counter"))
+            sig.counter_rate = v[0];
+        else if (!strcmp(key, "strobe") && v[0] > 0)
+            sig.strobe_ms = v[0];
     }
     fclose(f);
 }
@@ -128,11 +151,13 @@ static uint64_t now_ns(void)
     return (uint64_t)ts.tv_sec * 1000000000u + (uint64_t)ts.tv_nsec;
 }
 
+/* Nanoseconds of a time unit 0 (ns), 1 (us), 2 (ms), 3 (s) or 4 (mn). */
+static const uint64_t unit_table[] = { 1, 1000, 1000000, 1000000000, 60000000000u };
+
 /* Nanoseconds of a time in unit 1 (us), 2 (ms) or 3 (s). */
 static uint64_t unit_ns(uint8_t unit, uint32_t value)
 {
-    static const uint64_t ns[] = { 0, 1000, 1000000, 1000000000 };
-    return unit <= 3 ? ns[unit] * value : 0;
+    return unit >= 1 && unit <= 3 ? unit_table[unit] * value : 0;
 }
 
 /* Queues an event for the board's interrupt routine; called with the lock held. */
@@ -735,9 +760,438 @@ static void tick_analog_inputs(struct board *b, uint64_t now)
     }
 }
 
+/* ------------------------------------------------------------------- counter */
+
+#define COUNTER(h) BEGIN(h); if (!b->counter_init) END(-3)
+
+/* Counts since counter_time, at the rate of the signals when the counter was last set. */
+static int64_t counted(struct board *b, uint64_t now)
+{
+    return (int64_t)(b->counter_rate * (double)(now - b->counter_time) / 1e9);
+}
+
+static uint32_t count16(struct board *b, int counter, uint64_t now)
+{
+    return (uint16_t)(b->counter_base[counter] + counted(b, now));
+}
+
+static uint32_t count32(struct board *b, uint64_t now)
+{
+    if (b->counter_range == 16)
+        return count16(b, 1, now) << 16 | count16(b, 0, now);
+    return b->counter_base[0] + (uint32_t)counted(b, now);
+}
+
+/* Carry or borrow: the count went past its end or below 0 since it was set. */
+static uint8_t carry(struct board *b, int counter, double top, uint64_t now)
+{
+    double v = (double)b->counter_base[counter] + (double)counted(b, now);
+    return b->carried[counter] || v < 0 || v >= top;
+}
+
+static void set_counter(struct board *b, int counter, uint32_t value)
+{
+    uint64_t now = now_ns();
+    if (b->counter_range == 16) {
+        b->carried[!counter] = carry(b, !counter, 65536.0, now);
+        b->counter_base[!counter] = count16(b, !counter, now);
+    }
+    b->carried[counter] = 0;
+    b->counter_base[counter] = value;
+    b->counter_time = now;
+    b->counter_rate = sig.counter_rate;
+    b->compare_last = count32(b, now);
+}
+
+int i_PCI3009_InitCounter(uint32_t handle, uint8_t range, uint8_t first_mode, uint8_t first_option,
+                          uint8_t second_mode, uint8_t second_option)
+{
+    BEGIN(handle);
+    if (range != 0 && range != 16)
+        END(-3);
+    if (first_mode != 0 && first_mode != 3 && first_mode != 0x0F && first_mode != 0x80)
+        END(-4);
+    if (first_option != 0 && first_option != 0x60)
+        END(-5);
+    if (second_mode != 0 && second_mode != 3 && second_mode != 0x0F && second_mode != 0x80)
+        END(-6);
+    if (second_option != 0 && second_option != 0x60)
+        END(-7);
+    b->counter_init = 1;
+    b->counter_range = range;
+    b->counter_base[1] = b->carried[1] = 0;
+    set_counter(b, 0, 0);
+    END(0);
+}
+
+int i_PCI3009_ClearCounterValue(uint32_t handle)
+{
+    COUNTER(handle);
+    b->counter_base[1] = b->carried[1] = 0;
+    set_counter(b, 0, 0);
+    END(0);
+}
+
+int i_PCI3009_Read32BitCounterValue(uint32_t handle, uint32_t *value)
+{
+    COUNTER(handle);
+    *value = count32(b, now_ns());
+    END(0);
+}
+
+int i_PCI3009_Write32BitCounterValue(uint32_t handle, uint32_t value)
+{
+    COUNTER(handle);
+    if (b->counter_range == 16) {
+        set_counter(b, 0, value & 0xFFFF);
+        set_counter(b, 1, value >> 16);
+    } else
+        set_counter(b, 0, value);
+    END(0);
+}
+
+int i_PCI3009_Read16BitCounterValue(uint32_t handle, uint8_t counter, uint32_t *value)
+{
+    COUNTER(handle);
+    if (counter > 1)
+        END(-4);
+    if (b->counter_range != 16)
+        END(-5);
+    *value = count16(b, counter, now_ns());
+    END(0);
+}
+
+int i_PCI3009_Write16BitCounterValue(uint32_t handle, uint8_t counter, uint16_t value)
+{
+    COUNTER(handle);
+    if (counter > 1)
+        END(-4);
+    if (b->counter_range != 16)
+        END(-5);
+    set_counter(b, counter, value);
+    END(0);
+}
+
+int i_PCI3009_LatchCounter(uint32_t handle, uint8_t reg)
+{
+    COUNTER(handle);
+    if (reg > 1)
+        END(-4);
+    b->latch[reg] = count32(b, now_ns());
+    b->latch_status[reg] = 1;
+    END(0);
+}
+
+int i_PCI3009_ReadLatchRegisterStatus(uint32_t handle, uint8_t reg, uint8_t *status)
+{
+    COUNTER(handle);
+    if (reg > 1)
+        END(-4);
+    *status = b->latch_status[reg];
+    END(0);
+}
+
+int i_PCI3009_ReadLatchRegisterValue(uint32_t handle, uint8_t reg, uint32_t *value)
+{
+    COUNTER(handle);
+    if (reg > 1)
+        END(-4);
+    *value = b->latch[reg];
+    b->latch_status[reg] = 0;
+    END(0);
+}
+
+int i_PCI3009_InitExternalStrobe(uint32_t handle, uint8_t strobe, uint8_t level)
+{
+    COUNTER(handle);
+    if (strobe > 1)
+        END(-4);
+    if (level > 1)
+        END(-5);
+    b->strobe_init[strobe] = 1;
+    b->strobe_level[strobe] = level;
+    END(0);
+}
+
+int i_PCI3009_EnableLatchInterrupt(uint32_t handle)
+{
+    COUNTER(handle);
+    if (!b->routine)
+        END(-4);
+    b->latch_interrupt = 1;
+    b->next_strobe = now_ns() + (uint64_t)(sig.strobe_ms * 1e6);
+    END(0);
+}
+
+int i_PCI3009_DisableLatchInterrupt(uint32_t handle)
+{
+    COUNTER(handle);
+    b->latch_interrupt = 0;
+    END(0);
+}
+
+static uint8_t up_down(struct board *b)
+{
+    return b->counter_rate >= 0;
+}
+
+int i_PCI3009_GetUDStatus(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    *status = up_down(b);
+    END(0);
+}
+
+int i_PCI3009_GetUASStatus(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    *status = up_down(b);
+    END(0);
+}
+
+int i_PCI3009_GetInterruptUDLatchedStatus(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    *status = b->latched_ud;
+    END(0);
+}
+
+int i_PCI3009_GetCBStatus(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    *status = b->counter_range == 16 ? carry(b, 0, 65536.0, now_ns()) | carry(b, 1, 65536.0, now_ns())
+                                     : carry(b, 0, 4294967296.0, now_ns());
+    END(0);
+}
+
+int i_PCI3009_Get16BitCBStatus(uint32_t handle, uint8_t *status0, uint8_t *status1)
+{
+    COUNTER(handle);
+    if (b->counter_range != 16)
+        END(-4);
+    *status0 = carry(b, 0, 65536.0, now_ns());
+    *status1 = carry(b, 1, 65536.0, now_ns());
+    END(0);
+}
+
+int i_PCI3009_CounterAutoTest(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    *status = 0;
+    END(0);
+}
+
+int i_PCI3009_SetInputFilter(uint32_t handle, uint8_t filter)
+{
+    COUNTER(handle);
+    if (filter > 7)
+        END(-4);
+    b->filter = filter;
+    END(0);
+}
+
+int i_PCI3009_InitIndex(uint32_t handle, uint8_t reference_action, uint8_t index_operation,
+                        uint8_t auto_mode, uint8_t interrupt)
+{
+    COUNTER(handle);
+    if (reference_action > 1)
+        END(-4);
+    if (index_operation > 5)
+        END(-5);
+    if (auto_mode > 1)
+        END(-6);
+    if (interrupt > 1)
+        END(-7);
+    b->index_init = 1;
+    END(0);
+}
+
+static int set_index(uint32_t handle, uint8_t enabled)
+{
+    COUNTER(handle);
+    if (!b->index_init)
+        END(-4);
+    b->index_enabled = enabled;
+    END(0);
+}
+
+int i_PCI3009_EnableIndex(uint32_t handle)
+{
+    return set_index(handle, 1);
+}
+
+int i_PCI3009_DisableIndex(uint32_t handle)
+{
+    return set_index(handle, 0);
+}
+
+/* The simulated encoder has no index pulse: the status says none was seen. */
+int i_PCI3009_GetIndexStatus(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    if (!b->index_init)
+        END(-4);
+    *status = 0;
+    END(0);
+}
+
+int i_PCI3009_SetIndexAndReferenceSource(uint32_t handle, uint8_t source)
+{
+    COUNTER(handle);
+    if (source > 1)
+        END(-4);
+    b->source = source;
+    END(0);
+}
+
+int i_PCI3009_InitReference(uint32_t handle, uint8_t level)
+{
+    COUNTER(handle);
+    if (level > 1)
+        END(-4);
+    b->reference_init = 1;
+    b->reference_level = level;
+    END(0);
+}
+
+/* The reference input stays at rest: the status says it was not reached. */
+int i_PCI3009_GetReferenceStatus(uint32_t handle, uint8_t *status)
+{
+    COUNTER(handle);
+    if (!b->reference_init)
+        END(-4);
+    *status = 0;
+    END(0);
+}
+
+int i_PCI3009_InitCompareLogic(uint32_t handle, uint32_t value)
+{
+    COUNTER(handle);
+    b->counter_compare_init = 1;
+    b->counter_compare_value = value;
+    END(0);
+}
+
+int i_PCI3009_EnableCompareLogic(uint32_t handle)
+{
+    COUNTER(handle);
+    if (!b->counter_compare_init)
+        END(-4);
+    b->counter_compare_enabled = 1;
+    b->compare_last = count32(b, now_ns());
+    END(0);
+}
+
+int i_PCI3009_DisableCompareLogic(uint32_t handle)
+{
+    COUNTER(handle);
+    b->counter_compare_enabled = 0;
+    END(0);
+}
+
+int i_PCI3009_InitFrequencyMeasurement(uint32_t handle, uint8_t unit, uint32_t interval,
+                                       uint32_t *real_interval)
+{
+    COUNTER(handle);
+    if (unit > 4)
+        END(-4);
+    if (interval == 0)
+        END(-5);
+    b->frequency_init = 1;
+    b->frequency_interval = unit_table[unit] * interval;
+    *real_interval = interval;
+    END(0);
+}
+
+int i_PCI3009_EnableFrequencyMeasurement(uint32_t handle, uint8_t interrupt)
+{
+    COUNTER(handle);
+    if (!b->frequency_init)
+        END(-4);
+    if (interrupt > 1)
+        END(-5);
+    b->frequency_enabled = 1;
+    b->frequency_start = now_ns();
+    END(0);
+}
+
+int i_PCI3009_DisableFrequencyMeasurement(uint32_t handle)
+{
+    COUNTER(handle);
+    if (!b->frequency_enabled)
+        END(-4);
+    b->frequency_enabled = 0;
+    END(0);
+}
+
+/* Status 1 once an interval has passed since the enable; the value is the pulses of one
+   interval. */
+int i_PCI3009_ReadFrequencyMeasurement(uint32_t handle, uint8_t *status, uint8_t *ud, uint32_t *value)
+{
+    double rate = sig.counter_rate < 0 ? -sig.counter_rate : sig.counter_rate;
+    COUNTER(handle);
+    if (!b->frequency_enabled)
+        END(-4);
+    *status = now_ns() - b->frequency_start >= b->frequency_interval;
+    *ud = sig.counter_rate >= 0;
+    *value = *status ? (uint32_t)(rate * (double)b->frequency_interval / 1e9 + 0.5) : 0;
+    END(0);
+}
+
+static int set_counter_output(uint32_t handle, uint8_t level)
+{
+    COUNTER(handle);
+    b->counter_out = level;
+    out_line("counter-out %u", level);
+    END(0);
+}
+
+int i_PCI3009_SetDigitalChlOn(uint32_t handle)
+{
+    return set_counter_output(handle, 1);
+}
+
+int i_PCI3009_SetDigitalChlOff(uint32_t handle)
+{
+    return set_counter_output(handle, 0);
+}
+
+/* External strobes A and B each latch the count into register 0 and 1 every strobe period and
+   raise their event; the compare logic raises one when the count passes the compare value. */
+static void tick_counter(struct board *b, uint64_t now)
+{
+    uint32_t count;
+    int s, n;
+    if (!b->counter_init)
+        return;
+    for (n = 0; b->latch_interrupt && now >= b->next_strobe && n < 100; n++) {
+        b->next_strobe += (uint64_t)(sig.strobe_ms * 1e6);
+        for (s = 0; s < 2; s++) {
+            if (!b->strobe_init[s])
+                continue;
+            b->latch[s] = count32(b, now);
+            b->latch_status[s] = 1;
+            b->latched_ud = up_down(b);
+            raise_value(b, 1, (s ? 2 : 1) | (b->strobe_level[s] ? 0 : 0x10000), b->latch[s]);
+        }
+    }
+    if (b->counter_compare_enabled) {
+        /* distances from the last count, in the counting direction */
+        uint32_t moved, to_value;
+        count = count32(b, now);
+        moved = up_down(b) ? count - b->compare_last : b->compare_last - count;
+        to_value = up_down(b) ? b->counter_compare_value - b->compare_last
+                              : b->compare_last - b->counter_compare_value;
+        if (to_value && to_value <= moved)
+            raise_value(b, 1, 4, b->counter_compare_value);
+        b->compare_last = count;
+    }
+}
+
 /* ------------------------------------------------------------------ worker */
 
 static void tick_board(struct board *b, uint64_t now)
 {
     tick_analog_inputs(b, now);
+    tick_counter(b, now);
 }

@@ -13,7 +13,6 @@ namespace ReadWriteClearCounter
         {
             int error = 0;
             Int64 CounterValue = 0;
-            // Nothing sets this to 1, so the close step at the end is skipped.
             byte boardOpened = 0;
             string strNbrOfValue = "";
 
@@ -43,6 +42,7 @@ namespace ReadWriteClearCounter
                 Console.ReadKey();
                 return;
             }
+            boardOpened = 1;
 
             //
             // Initialise counter
@@ -149,8 +149,7 @@ namespace ReadWriteClearCounter
             //
             if (error == 0)
             {
-                // The prompt says 4294967295 is allowed, but the loop below refuses it, so the
-                // largest value actually accepted is 4294967294.
+                // The loop accepts the whole range that the prompt states.
                 Console.Write("\nGet the counter value to write (0 - 4294967295):");
                 do
                 {
@@ -166,10 +165,10 @@ namespace ReadWriteClearCounter
                     {
                         continue;
                     }
-                } while ((CounterValue < 0) || (CounterValue >= 4294967295));
+                } while ((CounterValue < 0) || (CounterValue > 4294967295));
 
                 // This is called only after the loop, so the value passed always lies in
-                // 0..4294967294.
+                // 0..4294967295.
                 error = PCI3009.i_Write32BitCounterValue(CounterValue);
                 switch (error)
                 {
