@@ -28,7 +28,8 @@ static struct {
     int boards;
     double ai[16];
     int open_line[16];
-    double counter_rate, strobe_ms;
+    double counter_rate, strobe_ms, chrono_us;
+    uint32_t di;
 } sig;
 
 /* One event for the interrupt routine, delivered by the worker thread outside the lock. */
@@ -73,6 +74,11 @@ struct board {
     uint32_t counter_compare_value, compare_last;
     int frequency_init, frequency_enabled;
     uint64_t frequency_interval, frequency_start;
+    /* chronometer: measurements of chrono_us each, from chrono_start */
+    int chrono_init, chrono_enabled;
+    uint8_t chrono_cycle, chrono_interrupt, chrono_unit;
+    uint32_t chrono_real;
+    uint64_t chrono_start, chrono_raised, chrono_read;
 };
 
 static struct board boards[MAX_BOARDS];
@@ -99,6 +105,8 @@ static void load_signals(void)
     sig.boards = 1;
     sig.counter_rate = 1000;
     sig.strobe_ms = 500;
+    sig.chrono_us = 1500000;
+    sig.di = 0;
     for (n = 0; n < 16; n++) {
         sig.ai[n] = n * 0.5;
         sig.open_line[n] = 0;
@@ -125,6 +133,10 @@ static void load_signals(void)
             sig.counter_rate = v[0];
         else if (!strcmp(key, "strobe") && v[0] > 0)
             sig.strobe_ms = v[0];
+        else if (!strcmp(key, "chrono") && v[0] > 0)
+            sig.chrono_us = v[0];
+        else if (!strcmp(key, "di"))
+            sscanf(line, "%*s %x", &sig.di);
     }
     fclose(f);
 }
@@ -1188,10 +1200,195 @@ static void tick_counter(struct board *b, uint64_t now)
     }
 }
 
+/* --------------------------------------------------------------- chronometer */
+
+static uint64_t chrono_tick(struct board *b)
+{
+    return b->chrono_real * unit_table[b->chrono_unit];
+}
+
+/* Measurements finished since the enable: one in single mode, one each chrono_us in cycle mode. */
+static uint64_t chrono_finished(struct board *b, uint64_t now)
+{
+    uint64_t n = (now - b->chrono_start) / (uint64_t)(sig.chrono_us * 1000);
+    return b->chrono_cycle || n < 1 ? n : 1;
+}
+
+/* A measurement's value in ticks of the real interval; above 32 bits it overflows. */
+static uint64_t chrono_value(struct board *b)
+{
+    return (uint64_t)(sig.chrono_us * 1000 / chrono_tick(b) + 0.5);
+}
+
+int i_PCI3009_InitChrono(uint32_t handle, uint8_t mode, uint8_t unit, uint32_t interval,
+                         uint32_t *real_interval)
+{
+    static const uint32_t low[] = { 50, 1, 1, 1, 1 };
+    static const uint32_t high[] = { 4294967295u, 107374182, 107374, 107, 2 };
+    BEGIN(handle);
+    if (mode > 7)
+        END(-2);
+    if (unit > 4)
+        END(-3);
+    if (interval < low[unit] || interval > high[unit])
+        END(-4);
+    if (unit == 0)
+        interval = interval / 50 * 50 + (interval % 50 >= 25 ? 50 : 0);
+    b->chrono_init = 1;
+    b->chrono_enabled = 0;
+    b->chrono_unit = unit;
+    b->chrono_real = *real_interval = interval;
+    END(0);
+}
+
+int i_PCI3009_EnableChrono(uint32_t handle, uint8_t cycle, uint8_t interrupt)
+{
+    BEGIN(handle);
+    if (cycle > 1)
+        END(-2);
+    if (interrupt > 1)
+        END(-3);
+    if (!b->chrono_init)
+        END(-4);
+    if (interrupt && !b->routine)
+        END(-5);
+    b->chrono_enabled = 1;
+    b->chrono_cycle = cycle;
+    b->chrono_interrupt = interrupt;
+    b->chrono_start = now_ns();
+    b->chrono_raised = b->chrono_read = 0;
+    END(0);
+}
+
+int i_PCI3009_DisableChrono(uint32_t handle)
+{
+    BEGIN(handle);
+    if (!b->chrono_init)
+        END(-2);
+    b->chrono_enabled = 0;
+    END(0);
+}
+
+/* 0 not started, 1 running, 2 stopped with a value, 3 overflow. */
+static uint8_t chrono_status(struct board *b, uint64_t now)
+{
+    if (!b->chrono_enabled)
+        return 0;
+    if (b->chrono_cycle || !chrono_finished(b, now))
+        return 1;
+    return chrono_value(b) > 0xFFFFFFFFu ? 3 : 2;
+}
+
+int i_PCI3009_GetChronoProgressStatus(uint32_t handle, uint8_t *status)
+{
+    BEGIN(handle);
+    if (!b->chrono_init)
+        END(-2);
+    *status = chrono_status(b, now_ns());
+    END(0);
+}
+
+/* Waits at most the timeout for a finished measurement not read yet (status 4 when none came). */
+int i_PCI3009_ReadChronoValue(uint32_t handle, uint32_t timeout, uint8_t *status, uint32_t *value)
+{
+    struct timespec ms = { 0, 1000000 };
+    uint64_t deadline = now_ns() + (uint64_t)timeout * 1000000, finished;
+    for (;;) {
+        BEGIN(handle);
+        if (timeout > 65535)
+            END(-2);
+        if (!b->chrono_init)
+            END(-3);
+        finished = b->chrono_enabled ? chrono_finished(b, now_ns()) : 0;
+        if (!b->chrono_enabled) {
+            *status = 0;
+            END(0);
+        }
+        if (finished > b->chrono_read) {
+            b->chrono_read = finished;
+            *status = chrono_value(b) > 0xFFFFFFFFu ? 3 : 2;
+            if (*status == 2)
+                *value = (uint32_t)chrono_value(b);
+            END(0);
+        }
+        if (now_ns() >= deadline) {
+            *status = 4;
+            END(0);
+        }
+        pthread_mutex_unlock(&lock);
+        nanosleep(&ms, NULL);
+    }
+}
+
+int i_PCI3009_ConvertChronoValue(uint32_t handle, uint32_t value, uint32_t *hours, uint8_t *minutes,
+                                 uint8_t *seconds, uint32_t *ms, uint32_t *us, uint32_t *ns)
+{
+    unsigned __int128 t;
+    BEGIN(handle);
+    if (!b->chrono_init)
+        END(-2);
+    t = (unsigned __int128)value * chrono_tick(b);
+    *ns = (uint32_t)(t % 1000);
+    *us = (uint32_t)(t / 1000 % 1000);
+    *ms = (uint32_t)(t / 1000000 % 1000);
+    *seconds = (uint8_t)(t / 1000000000 % 60);
+    *minutes = (uint8_t)(t / 60000000000u % 60);
+    *hours = (uint32_t)(t / 3600000000000u);
+    END(0);
+}
+
+static int set_chrono_output(uint32_t handle, uint8_t channel, int level)
+{
+    BEGIN(handle);
+    if (channel > 2)
+        END(-2);
+    out_line("chrono-out %u %d", channel, level);
+    END(0);
+}
+
+int i_PCI3009_SetChronoChlOn(uint32_t handle, uint8_t channel)
+{
+    return set_chrono_output(handle, channel, 1);
+}
+
+int i_PCI3009_SetChronoChlOff(uint32_t handle, uint8_t channel)
+{
+    return set_chrono_output(handle, channel, 0);
+}
+
+/* Chronometer inputs E, F and G are bits 0 to 2 of the digital inputs. */
+int i_PCI3009_ReadChronoChlValue(uint32_t handle, uint8_t channel, uint8_t *status)
+{
+    BEGIN(handle);
+    if (channel > 2)
+        END(-2);
+    *status = (sig.di >> channel) & 1;
+    END(0);
+}
+
+int i_PCI3009_ReadChronoPortValue(uint32_t handle, uint8_t *value)
+{
+    BEGIN(handle);
+    *value = sig.di & 7;
+    END(0);
+}
+
+static void tick_chrono(struct board *b, uint64_t now)
+{
+    uint64_t finished;
+    if (!b->chrono_enabled || !b->chrono_interrupt)
+        return;
+    finished = chrono_finished(b, now);
+    if (finished > b->chrono_raised && chrono_value(b) <= 0xFFFFFFFFu)
+        raise_value(b, 1, 1, (uint32_t)chrono_value(b));
+    b->chrono_raised = finished;
+}
+
 /* ------------------------------------------------------------------ worker */
 
 static void tick_board(struct board *b, uint64_t now)
 {
     tick_analog_inputs(b, now);
     tick_counter(b, now);
+    tick_chrono(b, now);
 }
