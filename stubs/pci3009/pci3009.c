@@ -29,7 +29,7 @@ static struct {
     double ai[16];
     int open_line[16];
     double counter_rate, strobe_ms, chrono_us;
-    uint32_t di;
+    uint32_t di, ssi_position[3], ssi_turns[3];
 } sig;
 
 /* One event for the interrupt routine, delivered by the worker thread outside the lock. */
@@ -79,6 +79,13 @@ struct board {
     uint8_t chrono_cycle, chrono_interrupt, chrono_unit;
     uint32_t chrono_real;
     uint64_t chrono_start, chrono_raised, chrono_read;
+    /* SSI */
+    int ssi_init, ssi_acquired;
+    uint8_t ssi_profile, ssi_position_length, ssi_turn_length;
+    uint32_t ssi_position[3], ssi_turns[3];
+    /* digital I/O module: channels 0-3 (A) and 4-7 (B), each group input (0) or output (1) */
+    int dio_init, dio_memory;
+    uint8_t dio_outputs, dio_port;
 };
 
 static struct board boards[MAX_BOARDS];
@@ -107,6 +114,10 @@ static void load_signals(void)
     sig.strobe_ms = 500;
     sig.chrono_us = 1500000;
     sig.di = 0;
+    for (n = 0; n < 3; n++) {
+        sig.ssi_position[n] = n * 1000;
+        sig.ssi_turns[n] = 0;
+    }
     for (n = 0; n < 16; n++) {
         sig.ai[n] = n * 0.5;
         sig.open_line[n] = 0;
@@ -120,6 +131,8 @@ static void load_signals(void)
         if (hash)
             *hash = 0;
         n = sscanf(line, "%31s %lf %lf %lf", key, &v[0], &v[1], &v[2]);
+        if (n >= 1 && !strcmp(key, "di"))
+            sscanf(line, "%*s %x", &sig.di);
         if (n < 2)
             continue;
         ch = (int)v[0];
@@ -135,8 +148,10 @@ static void load_signals(void)
             sig.strobe_ms = v[0];
         else if (!strcmp(key, "chrono") && v[0] > 0)
             sig.chrono_us = v[0];
-        else if (!strcmp(key, "di"))
-            sscanf(line, "%*s %x", &sig.di);
+        else if (!strcmp(key, "ssi") && n >= 4 && ch >= 0 && ch < 3) {
+            sig.ssi_position[ch] = (uint32_t)v[1];
+            sig.ssi_turns[ch] = (uint32_t)v[2];
+        }
     }
     fclose(f);
 }
@@ -1382,6 +1397,306 @@ static void tick_chrono(struct board *b, uint64_t now)
     if (finished > b->chrono_raised && chrono_value(b) <= 0xFFFFFFFFu)
         raise_value(b, 1, 1, (uint32_t)chrono_value(b));
     b->chrono_raised = finished;
+}
+
+/* ----------------------------------------------------------------------- SSI */
+
+#define SSI(h) BEGIN(h); if (!b->ssi_init) END(-3)
+
+static uint32_t bits(uint32_t value, int length)
+{
+    return length >= 32 ? value : value & ((1u << length) - 1);
+}
+
+int i_PCI3009_InitSSI(uint32_t handle, uint8_t profile, uint8_t position_length, uint8_t turn_length,
+                      uint32_t clock, uint8_t counting_mode)
+{
+    BEGIN(handle);
+    if (profile < 1 || profile > 32)
+        END(-3);
+    if (position_length < 1 || position_length > 31)
+        END(-4);
+    if (turn_length > 31)
+        END(-5);
+    if (clock < 252 || clock > 5000000)
+        END(-6);
+    if (counting_mode > 1)
+        END(-7);
+    b->ssi_init = 1;
+    b->ssi_profile = profile;
+    b->ssi_position_length = position_length;
+    b->ssi_turn_length = turn_length;
+    END(0);
+}
+
+/* Raw data only: the whole profile is position bits. */
+int i_PCI3009_InitSSIRawData(uint32_t handle, uint8_t profile, uint32_t clock)
+{
+    BEGIN(handle);
+    if (profile < 1 || profile > 32)
+        END(-3);
+    if (clock < 252 || clock > 5000000)
+        END(-4);
+    b->ssi_init = 1;
+    b->ssi_profile = b->ssi_position_length = profile;
+    b->ssi_turn_length = 0;
+    END(0);
+}
+
+static void ssi_read(struct board *b, int ssi, uint32_t *position, uint32_t *turns)
+{
+    *position = bits(sig.ssi_position[ssi], b->ssi_position_length);
+    *turns = bits(sig.ssi_turns[ssi], b->ssi_turn_length);
+}
+
+/* The profile as the encoder sends it: turn bits above position bits, cut to the profile. */
+static uint32_t ssi_raw(struct board *b, int ssi)
+{
+    uint32_t position, turns;
+    ssi_read(b, ssi, &position, &turns);
+    return bits((uint32_t)((uint64_t)turns << b->ssi_position_length) | position, b->ssi_profile);
+}
+
+int i_PCI3009_Read1SSIValue(uint32_t handle, uint8_t ssi, uint32_t *position, uint32_t *turns)
+{
+    SSI(handle);
+    if (ssi > 2)
+        END(-4);
+    ssi_read(b, ssi, position, turns);
+    END(0);
+}
+
+int i_PCI3009_ReadAllSSIValue(uint32_t handle, uint32_t *positions, uint32_t *turns)
+{
+    int n;
+    SSI(handle);
+    for (n = 0; n < 3; n++)
+        ssi_read(b, n, &positions[n], &turns[n]);
+    END(0);
+}
+
+int i_PCI3009_StartSSIAcquisition(uint32_t handle)
+{
+    int n;
+    SSI(handle);
+    for (n = 0; n < 3; n++)
+        ssi_read(b, n, &b->ssi_position[n], &b->ssi_turns[n]);
+    b->ssi_acquired = 1;
+    END(0);
+}
+
+/* 1 once an acquisition was made. */
+int i_PCI3009_GetSSIAcquisitionStatus(uint32_t handle, uint8_t *status)
+{
+    SSI(handle);
+    *status = (uint8_t)b->ssi_acquired;
+    END(0);
+}
+
+int i_PCI3009_GetSSIValue(uint32_t handle, uint8_t ssi, uint32_t *position, uint32_t *turns)
+{
+    SSI(handle);
+    if (ssi > 2)
+        END(-4);
+    if (!b->ssi_acquired)
+        END(-5);
+    *position = b->ssi_position[ssi];
+    *turns = b->ssi_turns[ssi];
+    END(0);
+}
+
+/* SSI 0-2, or above 3 all three. */
+int i_PCI3009_GetSSIRawDataValue(uint32_t handle, uint8_t ssi, uint32_t *values, uint8_t size)
+{
+    int n;
+    SSI(handle);
+    if (ssi == 3)
+        END(-4);
+    if (size < (ssi > 3 ? 3 : 1))
+        END(-5);
+    for (n = 0; n < 3; n++)
+        if (ssi > 3 || ssi == n)
+            values[ssi > 3 ? n : 0] = ssi_raw(b, n);
+    END(0);
+}
+
+int i_PCI3009_Read1SSIRawDataValue(uint32_t handle, uint8_t ssi, uint32_t *values, uint8_t size)
+{
+    SSI(handle);
+    if (ssi > 2)
+        END(-4);
+    if (size < 1)
+        END(-5);
+    values[0] = ssi_raw(b, ssi);
+    END(0);
+}
+
+int i_PCI3009_ReadAllSSIRawDataValue(uint32_t handle, uint32_t *values, uint8_t size)
+{
+    int n;
+    SSI(handle);
+    if (size < 3)
+        END(-4);
+    for (n = 0; n < 3; n++)
+        values[n] = ssi_raw(b, n);
+    END(0);
+}
+
+/* SSI inputs 0-2 are bits 0 to 2 of the digital inputs. */
+int i_PCI3009_ReadSSI1DigitalInput(uint32_t handle, uint8_t channel, uint8_t *status)
+{
+    BEGIN(handle);
+    if (channel > 2)
+        END(-2);
+    *status = (sig.di >> channel) & 1;
+    END(0);
+}
+
+int i_PCI3009_ReadSSIAllDigitalInput(uint32_t handle, uint8_t *status)
+{
+    BEGIN(handle);
+    *status = sig.di & 7;
+    END(0);
+}
+
+static int set_ssi_output(uint32_t handle, int level)
+{
+    BEGIN(handle);
+    out_line("ssi-out %d", level);
+    END(0);
+}
+
+int i_PCI3009_SetSSIDigitalOutputOn(uint32_t handle)
+{
+    return set_ssi_output(handle, 1);
+}
+
+int i_PCI3009_SetSSIDigitalOutputOff(uint32_t handle)
+{
+    return set_ssi_output(handle, 0);
+}
+
+/* ---------------------------------------------------------- digital I/O module */
+
+int i_PCI3009_InitDigitalIO(uint32_t handle, uint8_t a_mode, uint8_t b_mode)
+{
+    BEGIN(handle);
+    if (a_mode > 1)
+        END(-2);
+    if (b_mode > 1)
+        END(-3);
+    b->dio_init = 1;
+    b->dio_outputs = (uint8_t)((a_mode ? 0x0F : 0) | (b_mode ? 0xF0 : 0));
+    b->dio_port &= b->dio_outputs;
+    END(0);
+}
+
+/* Sets the outputs in mask on (or off): with the memory on the other outputs keep their level,
+   with it off they go to 0. */
+static int set_dio(uint32_t handle, uint8_t mask, int on, int first_code)
+{
+    BEGIN(handle);
+    if (!b->dio_init)
+        END(first_code);
+    if (mask & ~b->dio_outputs)
+        END(first_code - 1);
+    if (!b->dio_memory)
+        b->dio_port = 0;
+    b->dio_port = (uint8_t)(on ? b->dio_port | mask : b->dio_port & ~mask);
+    out_line("dio %X", b->dio_port);
+    END(0);
+}
+
+int i_PCI3009_SetDigitalIOChlOn(uint32_t handle, uint8_t channel)
+{
+    return channel > 7 ? (get_board(handle) ? -2 : -1) : set_dio(handle, (uint8_t)(1 << channel), 1, -3);
+}
+
+int i_PCI3009_SetDigitalIOChlOff(uint32_t handle, uint8_t channel)
+{
+    return channel > 7 ? (get_board(handle) ? -2 : -1) : set_dio(handle, (uint8_t)(1 << channel), 0, -3);
+}
+
+int i_PCI3009_SetDigitalIOPortOn(uint32_t handle, uint8_t value)
+{
+    return set_dio(handle, value, 1, -2);
+}
+
+int i_PCI3009_SetDigitalIOPortOff(uint32_t handle, uint8_t value)
+{
+    return set_dio(handle, value, 0, -2);
+}
+
+static int set_dio_memory(uint32_t handle, int on)
+{
+    BEGIN(handle);
+    if (!b->dio_init)
+        END(-2);
+    b->dio_memory = on;
+    END(0);
+}
+
+int i_PCI3009_SetDigitalIOMemoryOn(uint32_t handle)
+{
+    return set_dio_memory(handle, 1);
+}
+
+int i_PCI3009_SetDigitalIOMemoryOff(uint32_t handle)
+{
+    return set_dio_memory(handle, 0);
+}
+
+/* Output channels read back their level, input channels the digital inputs. */
+static uint8_t dio_levels(struct board *b)
+{
+    return (uint8_t)((b->dio_port & b->dio_outputs) | (sig.di & ~b->dio_outputs & 0xFF));
+}
+
+int i_PCI3009_ReadDigitalIOChlValue(uint32_t handle, uint8_t channel, uint8_t *status)
+{
+    BEGIN(handle);
+    if (channel > 7)
+        END(-2);
+    if (!b->dio_init)
+        END(-3);
+    *status = (dio_levels(b) >> channel) & 1;
+    END(0);
+}
+
+int i_PCI3009_ReadDigitalIOPortValue(uint32_t handle, uint8_t *value)
+{
+    BEGIN(handle);
+    if (!b->dio_init)
+        END(-2);
+    *value = dio_levels(b);
+    END(0);
+}
+
+/* --------------------------------------------------------------- PLD firmware */
+
+/* Configuring checks only that the firmware file can be read. */
+int i_PCI3009_PLFimrwareConfigure(uint32_t handle, const char *path)
+{
+    FILE *f;
+    BEGIN(handle);
+    if (!(f = fopen(path, "rb")))
+        END(-2);
+    fclose(f);
+    END(0);
+}
+
+int i_PCI3009_PLFimrwareRevision(uint32_t handle, uint32_t *revision)
+{
+    BEGIN(handle);
+    *revision = 0x00010002;
+    END(0);
+}
+
+int i_PCI3009_PLFimrwareFunctionality(uint32_t handle, uint32_t *functionality)
+{
+    BEGIN(handle);
+    *functionality = 0x5343;
+    END(0);
 }
 
 /* ------------------------------------------------------------------ worker */

@@ -165,7 +165,7 @@ namespace Read1SSI
                 }
             }
 
-            if (board_no == 1)
+            // openBoard succeeded, so the board is open here and is closed after the loop.
             {
 
                 ret = PCI3009.i_CloseBoard();
