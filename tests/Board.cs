@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using PCI3009_NET;
 
@@ -28,8 +29,7 @@ namespace PCI3009.Tests
         /// </summary>
         public cl_PCI3009 Open()
         {
-            Environment.SetEnvironmentVariable("PCI3009_SIGNALS", Signals);
-            Environment.SetEnvironmentVariable("PCI3009_OUTPUTS", OutputsFile);
+            UseHere();
             card = new cl_PCI3009();
             if (card.i_OpenBoardViaIndex(0) != 0)
                 throw new InvalidOperationException("board 0 did not open");
@@ -37,6 +37,18 @@ namespace PCI3009.Tests
         }
 
         cl_PCI3009 card;
+
+        /// <summary>
+        /// Points the simulated board of this process at this board's files. cl_PCI3009 binds
+        /// the interrupt routine to the first instance of a process that installs it; each test
+        /// stands for a program of its own, so that binding starts empty as in a new process.
+        /// </summary>
+        public void UseHere()
+        {
+            Environment.SetEnvironmentVariable("PCI3009_SIGNALS", Signals);
+            Environment.SetEnvironmentVariable("PCI3009_OUTPUTS", OutputsFile);
+            typeof(cl_PCI3009).GetField("v_IntFunc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
 
         public string Outputs { get { return File.Exists(OutputsFile) ? File.ReadAllText(OutputsFile) : ""; } }
 

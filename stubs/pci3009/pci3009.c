@@ -28,7 +28,7 @@ static struct {
     int boards;
     double ai[16];
     int open_line[16];
-    double counter_rate, strobe_ms, chrono_us;
+    double counter_rate, strobe_ms, chrono_us, pulses;
     uint32_t di, ssi_position[3], ssi_turns[3];
 } sig;
 
@@ -86,6 +86,15 @@ struct board {
     /* digital I/O module: channels 0-3 (A) and 4-7 (B), each group input (0) or output (1) */
     int dio_init, dio_memory;
     uint8_t dio_outputs, dio_port;
+    /* board digital outputs, and the timers/counters/watchdogs */
+    uint8_t digital_outputs, filter_enabled;
+    uint32_t filter_time;
+    struct tcw {
+        int init, enabled;
+        uint32_t mode, reload, action;
+        uint8_t base, interrupt, trigger, output;
+        uint64_t start, zeros;
+    } tcw[3];
 };
 
 static struct board boards[MAX_BOARDS];
@@ -113,6 +122,7 @@ static void load_signals(void)
     sig.counter_rate = 1000;
     sig.strobe_ms = 500;
     sig.chrono_us = 1500000;
+    sig.pulses = 1000;
     sig.di = 0;
     for (n = 0; n < 3; n++) {
         sig.ssi_position[n] = n * 1000;
@@ -148,6 +158,8 @@ static void load_signals(void)
             sig.strobe_ms = v[0];
         else if (!strcmp(key, "chrono") && v[0] > 0)
             sig.chrono_us = v[0];
+        else if (!strcmp(key, "pulses") && v[0] >= 0)
+            sig.pulses = v[0];
         else if (!strcmp(key, "ssi") && n >= 4 && ch >= 0 && ch < 3) {
             sig.ssi_position[ch] = (uint32_t)v[1];
             sig.ssi_turns[ch] = (uint32_t)v[2];
@@ -1699,6 +1711,201 @@ int i_PCI3009_PLFimrwareFunctionality(uint32_t handle, uint32_t *functionality)
     END(0);
 }
 
+/* ---------------------------------------------------- board digital I/O */
+
+static void write_digital_outputs(struct board *b, uint8_t value)
+{
+    b->digital_outputs = value;
+    out_line("do %X", value);
+}
+
+int i_PCI3009_DigitalOutputWriteAll(uint32_t handle, uint8_t value)
+{
+    BEGIN(handle);
+    if (value > 15)
+        END(-2);
+    write_digital_outputs(b, value);
+    END(0);
+}
+
+int i_PCI3009_DigitalOutputReadAll(uint32_t handle, uint8_t *value)
+{
+    BEGIN(handle);
+    *value = b->digital_outputs;
+    END(0);
+}
+
+int i_PCI3009_DigitalInputRead1(uint32_t handle, uint8_t channel, uint8_t *status)
+{
+    BEGIN(handle);
+    if (channel > 3)
+        END(-2);
+    *status = (sig.di >> channel) & 1;
+    END(0);
+}
+
+int i_PCI3009_DigitalInputReadAll(uint32_t handle, uint8_t *value)
+{
+    BEGIN(handle);
+    *value = sig.di & 15;
+    END(0);
+}
+
+int i_PCI3009_DigitalInputEnableDisableFilter(uint32_t handle, uint8_t filter, uint32_t time)
+{
+    BEGIN(handle);
+    if (filter > 1)
+        END(-2);
+    if (time > 0xFFFF)
+        END(-3);
+    b->filter_enabled = filter;
+    b->filter_time = time;
+    END(0);
+}
+
+/* ------------------------------------------------- timers, counters, watchdogs */
+
+#define TCW_TIMER 0x00004010u
+#define TCW_UP_COUNTER 0x000E0000u
+#define TCW_DOWN_COUNTER 0x000A0000u
+#define TCW_WATCHDOG 0u
+#define TCW_SET_LOW 0x00001000u
+#define TCW_SET_HIGH 0x00000800u
+#define TCW_FLIP_FLOP 0x00002800u
+
+#define TCW(h, n) BEGIN(h); if (n > 2) END(-2); if (!b->tcw[n].init) END(-3)
+
+/* Steps since the enable: time bases (us, ms, s) for a timer or watchdog, pulses for a counter. */
+static uint64_t tcw_steps(struct tcw *t, uint64_t now)
+{
+    static const uint64_t base_ns[] = { 1000, 1000000, 1000000000 };
+    if (t->mode == TCW_UP_COUNTER || t->mode == TCW_DOWN_COUNTER)
+        return (uint64_t)((double)(now - t->start) * sig.pulses / 1e9);
+    return (now - t->start) / base_ns[t->base];
+}
+
+static uint32_t tcw_value(struct tcw *t, uint64_t now)
+{
+    uint64_t steps = tcw_steps(t, now);
+    if (!t->enabled)
+        return t->mode == TCW_UP_COUNTER ? 0 : t->reload;
+    if (t->mode == TCW_UP_COUNTER)
+        return (uint32_t)(steps % t->reload);
+    if (t->mode == TCW_WATCHDOG)
+        return steps >= t->reload ? 0 : (uint32_t)(t->reload - steps);
+    return (uint32_t)(t->reload - steps % t->reload);
+}
+
+/* Times the count reached 0 since the enable (a watchdog once). */
+static uint64_t tcw_zeros(struct tcw *t, uint64_t now)
+{
+    uint64_t zeros = tcw_steps(t, now) / t->reload;
+    return t->mode == TCW_WATCHDOG && zeros > 1 ? 1 : zeros;
+}
+
+int i_PCI3009_TmrCptWatInit(uint32_t handle, uint8_t n, uint32_t mode, uint32_t reload, uint8_t base,
+                            uint32_t action, uint8_t interrupt)
+{
+    struct tcw *t;
+    BEGIN(handle);
+    if (n > 2)
+        END(-2);
+    if (mode != TCW_TIMER && mode != TCW_UP_COUNTER && mode != TCW_DOWN_COUNTER && mode != TCW_WATCHDOG)
+        END(-3);
+    if (reload < 1 || reload > 65535)
+        END(-4);
+    if (base > 2)
+        END(-5);
+    if (action != TCW_SET_LOW && action != TCW_SET_HIGH && action != TCW_FLIP_FLOP)
+        END(-6);
+    if (interrupt > 1)
+        END(-7);
+    if (interrupt && !b->routine)
+        END(-8);
+    t = &b->tcw[n];
+    t->init = 1;
+    t->enabled = 0;
+    t->mode = mode;
+    t->reload = reload;
+    t->base = base;
+    t->action = action;
+    t->interrupt = interrupt;
+    END(0);
+}
+
+static void tcw_start(struct tcw *t)
+{
+    t->start = now_ns();
+    t->zeros = 0;
+    t->trigger = 0;
+}
+
+int i_PCI3009_TmrCptWatEnable(uint32_t handle, uint8_t n)
+{
+    TCW(handle, n);
+    b->tcw[n].enabled = 1;
+    tcw_start(&b->tcw[n]);
+    END(0);
+}
+
+int i_PCI3009_TmrCptWatDisable(uint32_t handle, uint8_t n)
+{
+    TCW(handle, n);
+    b->tcw[n].enabled = 0;
+    END(0);
+}
+
+/* Reloads the count: a watchdog that has not elapsed starts again. */
+int i_PCI3009_TmrCptWatTrigger(uint32_t handle, uint8_t n)
+{
+    TCW(handle, n);
+    if (!b->tcw[n].enabled)
+        END(-4);
+    tcw_start(&b->tcw[n]);
+    END(0);
+}
+
+int i_PCI3009_TmrCptWatGetStatus(uint32_t handle, uint8_t n, uint32_t *value, uint8_t *down,
+                                 uint8_t *trigger, uint8_t *output)
+{
+    struct tcw *t;
+    uint64_t now = now_ns();
+    TCW(handle, n);
+    t = &b->tcw[n];
+    *value = tcw_value(t, now);
+    *down = t->enabled && t->mode != TCW_UP_COUNTER && !(t->mode == TCW_WATCHDOG && *value == 0);
+    *trigger = t->trigger;
+    *output = t->output;
+    END(0);
+}
+
+/* Each 0 applies the output action and raises the event; a watchdog sets its trigger status, and
+   watchdog 2 clears the board's digital outputs. */
+static void tick_timers(struct board *b, uint64_t now)
+{
+    int n;
+    uint64_t zeros, k;
+    for (n = 0; n < 3; n++) {
+        struct tcw *t = &b->tcw[n];
+        uint8_t output;
+        if (!t->enabled || (zeros = tcw_zeros(t, now)) == t->zeros)
+            continue;
+        output = t->action == TCW_SET_LOW ? 0 : t->action == TCW_SET_HIGH ? 1
+                 : (uint8_t)(t->output ^ ((zeros - t->zeros) & 1));
+        if (output != t->output)
+            out_line("tcw %d output %u", n, output);
+        t->output = output;
+        for (k = t->zeros; t->interrupt && k < zeros && k < t->zeros + 16; k++)
+            raise_value(b, 4, 1u << (3 * n), (uint32_t)n);
+        t->zeros = zeros;
+        if (t->mode == TCW_WATCHDOG) {
+            t->trigger = 1;
+            if (n == 2)
+                write_digital_outputs(b, 0);
+        }
+    }
+}
+
 /* ------------------------------------------------------------------ worker */
 
 static void tick_board(struct board *b, uint64_t now)
@@ -1706,4 +1913,5 @@ static void tick_board(struct board *b, uint64_t now)
     tick_analog_inputs(b, now);
     tick_counter(b, now);
     tick_chrono(b, now);
+    tick_timers(b, now);
 }
