@@ -146,7 +146,7 @@ namespace Sequence
                 _Buffer = Console.ReadLine();
                 if (!int.TryParse(_Buffer, out _Tmp))
                     _Tmp = 65536;
-            } while ((_Tmp <= 0) && (_Tmp > 65535));
+            } while ((_Tmp < _LowLimit) || (_Tmp > 65535));
             pw_ConvertTime = (ushort)_Tmp;
 
             //
@@ -212,7 +212,7 @@ namespace Sequence
                     _Buffer = Console.ReadLine();
                     if (!int.TryParse(_Buffer, out _Tmp))
                         _Tmp = 65536;
-                } while ((_Tmp <= 0) && (_Tmp > 65535));
+                } while ((_Tmp < _LowLimit) || (_Tmp > 65535));
                 pw_DelayTime = (ushort)_Tmp;
             }
 
@@ -251,7 +251,7 @@ namespace Sequence
                 if (!uint.TryParse(_Buffer, out _PreviousTime))
                     _PreviousTime = 0;
 
-            } while ((_PreviousTime <= 0) && (_PreviousTime > uint.MaxValue));
+            } while ((_PreviousTime <= 0) || (_PreviousTime > uint.MaxValue));
             pdw_NumberOfSequenceForEachInterrupt = _PreviousTime;
 
             //
@@ -321,7 +321,7 @@ namespace Sequence
                     if (!uint.TryParse(_Buffer, out _PreviousTime))
                         _PreviousTime = 0;
 
-                } while ((_PreviousTime <= 0) && (_PreviousTime > 65535));
+                } while ((_PreviousTime <= 0) || (_PreviousTime > 65535));
                 pdw_HardwareTriggerCount = _PreviousTime;
 
                 Console.Write("Set the number of sequences cycles to trigger (1 - 65535): ");
@@ -331,7 +331,7 @@ namespace Sequence
                     if (!uint.TryParse(_Buffer, out _PreviousTime))
                         _PreviousTime = 0;
 
-                } while ((_PreviousTime <= 0) && (_PreviousTime > 65535));
+                } while ((_PreviousTime <= 0) || (_PreviousTime > 65535));
                 pdw_HardwareTriggerCycleCount = _PreviousTime;
             }
         }

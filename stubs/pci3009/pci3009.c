@@ -16,6 +16,7 @@
 #include <stdlib.h>
 #include <string.h>
 #include <pthread.h>
+#include <sys/mman.h>
 #include <time.h>
 
 #define MAX_BOARDS 16
@@ -28,7 +29,7 @@ static struct {
     int boards;
     double ai[16];
     int open_line[16];
-    double counter_rate, strobe_ms, chrono_us, pulses;
+    double counter_rate, strobe_ms, chrono_us, pulses, trigger_ms;
     uint32_t di, ssi_position[3], ssi_turns[3];
 } sig;
 
@@ -46,6 +47,7 @@ struct board {
     int open;
     uint32_t handle;
     int_routine routine;
+    int legacy_routine;           /* installed with i_PCI3009_SetBoardIntRoutine */
     uint16_t ao[4];
     /* analog inputs */
     uint8_t ai_mode, ai_init[16], ai_gain[16], ai_polarity[16];
@@ -95,7 +97,22 @@ struct board {
         uint8_t base, interrupt, trigger, output;
         uint64_t start, zeros;
     } tcw[3];
+    /* sequence: blocks of sequences_per_interrupt sequences from sequence_start on */
+    int sequence_init, sequence_started, sequence_overflow;
+    uint8_t sequence_count, sequence_channels[16];
+    uint32_t sequence_number, sequences_per_interrupt;
+    uint64_t sequence_period, sequence_start, sequence_done;
+    uint16_t queue[65536];        /* sequence values not read yet */
+    uint32_t queued;
+    /* hardware trigger */
+    uint8_t trigger_action, trigger_level;
+    uint32_t trigger_count, trigger_cycles;
+    uint64_t trigger_armed;
 };
+
+/* Blocks for the legacy routine, whose event carries a 32-bit address. */
+static uint32_t *legacy_block[MAX_BOARDS];
+static size_t legacy_size[MAX_BOARDS];
 
 static struct board boards[MAX_BOARDS];
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
@@ -123,6 +140,7 @@ static void load_signals(void)
     sig.strobe_ms = 500;
     sig.chrono_us = 1500000;
     sig.pulses = 1000;
+    sig.trigger_ms = 100;
     sig.di = 0;
     for (n = 0; n < 3; n++) {
         sig.ssi_position[n] = n * 1000;
@@ -160,6 +178,8 @@ static void load_signals(void)
             sig.chrono_us = v[0];
         else if (!strcmp(key, "pulses") && v[0] >= 0)
             sig.pulses = v[0];
+        else if (!strcmp(key, "trigger") && v[0] > 0)
+            sig.trigger_ms = v[0];
         else if (!strcmp(key, "ssi") && n >= 4 && ch >= 0 && ch < 3) {
             sig.ssi_position[ch] = (uint32_t)v[1];
             sig.ssi_turns[ch] = (uint32_t)v[2];
@@ -417,6 +437,7 @@ int i_PCI3009_SetBoardIntRoutine(uint32_t handle, uint32_t calling_mode, uint32_
     if (b->routine)
         END(-4);
     b->routine = routine;
+    b->legacy_routine = 1;
     END(0);
 }
 
@@ -442,7 +463,7 @@ int i_PCI3009_ResetBoardIntRoutine(uint32_t handle)
 
 static int ai_busy(struct board *b)
 {
-    return b->pending || b->refresh_mask;
+    return b->pending || b->refresh_mask || b->sequence_started;
 }
 
 static int ai_channels(struct board *b)
@@ -796,6 +817,224 @@ static void tick_analog_inputs(struct board *b, uint64_t now)
         for (k = 0; k < b->pending_count; k++)
             values[1 + k] = ai_convert(b, b->pending_channels[k]);
         raise_event(b, 0, 1, values, 1 + b->pending_count);
+    }
+}
+
+/* ------------------------------------------------------------------ sequence */
+
+static uint64_t time_ns(uint8_t unit, uint16_t time, int *code)
+{
+    if (unit < 1 || unit > 2)
+        *code = -1;
+    else if (time == 0 || (unit == 1 && time < 10))
+        *code = -2;
+    return unit_ns(unit, time);
+}
+
+int i_PCI3009_AnalogInputInitSequence(uint32_t handle, uint8_t count, const uint8_t *channels,
+                                      uint8_t convert_unit, uint16_t convert_time, uint8_t delay_mode,
+                                      uint8_t delay_unit, uint16_t delay_time, uint32_t number,
+                                      uint8_t use_dma, uint32_t per_interrupt)
+{
+    int rc, convert_code = 0, delay_code = 0;
+    uint64_t convert, delay = 0;
+    BEGIN(handle);
+    if ((rc = check_list(b, count, channels)))
+        END(rc);
+    convert = time_ns(convert_unit, convert_time, &convert_code);
+    if (convert_code)
+        END(-34 + convert_code);
+    if (delay_mode > 2)
+        END(-37);
+    if (delay_mode) {
+        delay = time_ns(delay_unit, delay_time, &delay_code);
+        if (delay_code)
+            END(-37 + delay_code);
+    }
+    if (use_dma > 1)
+        END(-40);
+    if (per_interrupt == 0)
+        END(-41);
+    if (ai_busy(b))
+        END(-42);
+    b->sequence_init = 1;
+    b->sequence_count = count;
+    memcpy(b->sequence_channels, channels, count);
+    b->sequence_period = count * convert + delay;
+    b->sequence_number = number;
+    b->sequences_per_interrupt = per_interrupt;
+    END(0);
+}
+
+/* The acquisition starts at once, or with a trigger after `count` trigger edges. */
+int i_PCI3009_AnalogInputStartSequence(uint32_t handle)
+{
+    uint64_t now = now_ns();
+    BEGIN(handle);
+    if (!b->sequence_init)
+        END(-2);
+    if (!b->routine)
+        END(-3);
+    if (b->sequence_started)
+        END(-4);
+    b->sequence_started = 1;
+    b->sequence_overflow = 0;
+    b->sequence_done = 0;
+    b->queued = 0;
+    b->trigger_armed = now;
+    b->sequence_start = now + (b->trigger_action ? (uint64_t)(b->trigger_count * sig.trigger_ms * 1e6) : 0);
+    END(0);
+}
+
+int i_PCI3009_AnalogInputStopSequence(uint32_t handle)
+{
+    BEGIN(handle);
+    if (!b->sequence_started)
+        END(-2);
+    b->sequence_started = 0;
+    END(0);
+}
+
+int i_PCI3009_AnalogInputReleaseSequence(uint32_t handle)
+{
+    BEGIN(handle);
+    if (!b->sequence_init)
+        END(-2);
+    if (b->sequence_started)
+        END(-3);
+    b->sequence_init = 0;
+    b->queued = 0;
+    END(0);
+}
+
+/* Copies up to size bytes of queued values and returns the bytes copied. */
+int l_PCI3009_ReadSequenceData(uint32_t handle, uint32_t size, uint16_t *data)
+{
+    uint32_t n;
+    BEGIN(handle);
+    n = size / 2 < b->queued ? size / 2 : b->queued;
+    memcpy(data, b->queue, n * 2);
+    memmove(b->queue, b->queue + n, (b->queued - n) * 2);
+    b->queued -= n;
+    END((int)(n * 2));
+}
+
+/* Value j of a block is channel j mod the list length. */
+int i_PCI3009_AnalogInputConvertDMADigitalToRealAnalogValuesNew(uint32_t handle, uint32_t size,
+                                                                const uint16_t *raw, double *volts)
+{
+    uint32_t j;
+    BEGIN(handle);
+    if (!b->sequence_init)
+        END(-2);
+    for (j = 0; j < size; j++)
+        volts[j] = ai_volts(b, b->sequence_channels[j % b->sequence_count], raw[j]);
+    END(0);
+}
+
+/* The legacy layout: the size (2 x values) in element 1, the values from element 4 on. */
+int i_PCI3009_AnalogInputConvertDMADigitalToRealAnalogValues(uint32_t handle, const uint32_t *legacy,
+                                                             double *volts)
+{
+    uint32_t j;
+    BEGIN(handle);
+    if (!b->sequence_init)
+        END(-2);
+    for (j = 0; j < legacy[1] / 2; j++)
+        volts[j] = ai_volts(b, b->sequence_channels[j % b->sequence_count], legacy[4 + j]);
+    END(0);
+}
+
+int i_PCI3009_AnalogInputEnableDisableHardwareTrigger(uint32_t handle, uint8_t action, uint8_t level,
+                                                      uint32_t count, uint32_t cycles)
+{
+    BEGIN(handle);
+    if (action != 0 && action != 1 && action != 0x11)
+        END(-2);
+    if (action && level != 2 && level != 4 && level != 6)
+        END(-3);
+    if (action && (count < 1 || count > 65535))
+        END(-4);
+    if (action && (cycles < 1 || cycles > 65535))
+        END(-5);
+    if (b->sequence_started)
+        END(-6);
+    b->trigger_action = action;
+    b->trigger_level = level;
+    b->trigger_count = count;
+    b->trigger_cycles = cycles;
+    END(0);
+}
+
+/* Status 1 while the acquisition waits for its trigger edges; count the edges counted; state
+   the level of the trigger input. */
+int i_PCI3009_AnalogInputGetHardwareTriggerStatus(uint32_t handle, uint8_t *action, uint8_t *status,
+                                                  uint32_t *count, uint8_t *state)
+{
+    uint64_t edges, now = now_ns();
+    BEGIN(handle);
+    edges = (uint64_t)((double)(now - b->trigger_armed) / (sig.trigger_ms * 1e6));
+    *action = b->trigger_action;
+    *status = b->trigger_action && b->sequence_started && now < b->sequence_start;
+    *count = !b->trigger_action || !b->sequence_started ? 0
+             : edges < b->trigger_count ? (uint32_t)edges : b->trigger_count;
+    *state = (uint8_t)(edges & 1);
+    END(0);
+}
+
+/* Memory at an address below 4 GiB, tried at each 256 MiB step from 256 MiB. */
+static uint32_t *map_below_4g(size_t size)
+{
+    uintptr_t at;
+    for (at = 0x10000000; at < 0xF0000000; at += 0x10000000) {
+        void *p = mmap((void *)at, size, PROT_READ | PROT_WRITE, MAP_PRIVATE | MAP_ANONYMOUS, -1, 0);
+        if (p != MAP_FAILED && (uintptr_t)p + size <= 0xFFFFFFFFu)
+            return p;
+        if (p != MAP_FAILED)
+            munmap(p, size);
+    }
+    return NULL;
+}
+
+/* After each sequences_per_interrupt sequences a block is queued (New routine) or handed over
+   at a 32-bit address (legacy routine), and its event raised. */
+static void tick_sequence(struct board *b, uint64_t now)
+{
+    uint64_t total;
+    uint32_t n, s, k, index = (uint32_t)(b - boards);
+    if (!b->sequence_started || b->sequence_overflow || now < b->sequence_start)
+        return;
+    total = (now - b->sequence_start) / b->sequence_period;
+    if (b->sequence_number && total > b->sequence_number)
+        total = b->sequence_number;
+    n = b->sequences_per_interrupt * b->sequence_count;
+    while (total - b->sequence_done >= b->sequences_per_interrupt) {
+        b->sequence_done += b->sequences_per_interrupt;
+        if (b->legacy_routine) {
+            if (legacy_size[index] < n) {
+                if (legacy_block[index])
+                    munmap(legacy_block[index], legacy_size[index] * 4);
+                legacy_block[index] = map_below_4g(n * 4);
+                legacy_size[index] = legacy_block[index] ? n : 0;
+            }
+            if (legacy_size[index]) {
+                uint32_t values[4] = { 2 * n, 2 * n, 0, (uint32_t)(uintptr_t)legacy_block[index] };
+                for (s = 0; s < b->sequences_per_interrupt; s++)
+                    for (k = 0; k < b->sequence_count; k++)
+                        legacy_block[index][s * b->sequence_count + k] = ai_convert(b, b->sequence_channels[k]);
+                raise_event(b, 0, 4, values, 4);
+            }
+            return; /* one block a tick: the next one reuses the address */
+        }
+        if (b->queued + n > sizeof b->queue / sizeof b->queue[0]) {
+            b->sequence_overflow = 1;
+            raise_value(b, 5, 1, 0);
+            return;
+        }
+        for (s = 0; s < b->sequences_per_interrupt; s++)
+            for (k = 0; k < b->sequence_count; k++)
+                b->queue[b->queued++] = (uint16_t)ai_convert(b, b->sequence_channels[k]);
+        raise_value(b, 0, 4, 0);
     }
 }
 
@@ -1911,6 +2150,7 @@ static void tick_timers(struct board *b, uint64_t now)
 static void tick_board(struct board *b, uint64_t now)
 {
     tick_analog_inputs(b, now);
+    tick_sequence(b, now);
     tick_counter(b, now);
     tick_chrono(b, now);
     tick_timers(b, now);
