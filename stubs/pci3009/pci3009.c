@@ -1466,6 +1466,26 @@ static void tick_counter(struct board *b, uint64_t now)
     }
 }
 
+/* ------------------------------------------------------------ digital inputs */
+
+/* The board inputs, the chronometer inputs E, F, G and the SSI inputs read the low bits of the
+   digital inputs of the signals. */
+static int read_input(uint32_t handle, uint8_t channel, uint8_t last, uint8_t *status)
+{
+    BEGIN(handle);
+    if (channel > last)
+        END(-2);
+    *status = (sig.di >> channel) & 1;
+    END(0);
+}
+
+static int read_inputs(uint32_t handle, uint8_t mask, uint8_t *value)
+{
+    BEGIN(handle);
+    *value = sig.di & mask;
+    END(0);
+}
+
 /* --------------------------------------------------------------- chronometer */
 
 static uint64_t chrono_tick(struct board *b)
@@ -1622,21 +1642,14 @@ int i_PCI3009_SetChronoChlOff(uint32_t handle, uint8_t channel)
     return set_chrono_output(handle, channel, 0);
 }
 
-/* Chronometer inputs E, F and G are bits 0 to 2 of the digital inputs. */
 int i_PCI3009_ReadChronoChlValue(uint32_t handle, uint8_t channel, uint8_t *status)
 {
-    BEGIN(handle);
-    if (channel > 2)
-        END(-2);
-    *status = (sig.di >> channel) & 1;
-    END(0);
+    return read_input(handle, channel, 2, status);
 }
 
 int i_PCI3009_ReadChronoPortValue(uint32_t handle, uint8_t *value)
 {
-    BEGIN(handle);
-    *value = sig.di & 7;
-    END(0);
+    return read_inputs(handle, 7, value);
 }
 
 static void tick_chrono(struct board *b, uint64_t now)
@@ -1793,21 +1806,14 @@ int i_PCI3009_ReadAllSSIRawDataValue(uint32_t handle, uint32_t *values, uint8_t 
     END(0);
 }
 
-/* SSI inputs 0-2 are bits 0 to 2 of the digital inputs. */
 int i_PCI3009_ReadSSI1DigitalInput(uint32_t handle, uint8_t channel, uint8_t *status)
 {
-    BEGIN(handle);
-    if (channel > 2)
-        END(-2);
-    *status = (sig.di >> channel) & 1;
-    END(0);
+    return read_input(handle, channel, 2, status);
 }
 
 int i_PCI3009_ReadSSIAllDigitalInput(uint32_t handle, uint8_t *status)
 {
-    BEGIN(handle);
-    *status = sig.di & 7;
-    END(0);
+    return read_inputs(handle, 7, status);
 }
 
 static int set_ssi_output(uint32_t handle, int level)
@@ -1976,18 +1982,12 @@ int i_PCI3009_DigitalOutputReadAll(uint32_t handle, uint8_t *value)
 
 int i_PCI3009_DigitalInputRead1(uint32_t handle, uint8_t channel, uint8_t *status)
 {
-    BEGIN(handle);
-    if (channel > 3)
-        END(-2);
-    *status = (sig.di >> channel) & 1;
-    END(0);
+    return read_input(handle, channel, 3, status);
 }
 
 int i_PCI3009_DigitalInputReadAll(uint32_t handle, uint8_t *value)
 {
-    BEGIN(handle);
-    *value = sig.di & 15;
-    END(0);
+    return read_inputs(handle, 15, value);
 }
 
 int i_PCI3009_DigitalInputEnableDisableFilter(uint32_t handle, uint8_t filter, uint32_t time)
