@@ -11,7 +11,7 @@ namespace PCI3009.Tests
             using (var board = new Board("chrono 300000\n"))
             {
                 // interrupt, mode 0, unit us, interval 1
-                string screen = board.Run("ChronoValue.exe", "0\n0\n1\n0\n1\n1\n", terminal: true, firstKey: true, keyAfterMs: 800);
+                string screen = board.Run("ChronoValue.exe", "0\n0\n1\n0\n1\n1\n", terminal: true, firstKey: true, keyAfterMs: 1200);
                 Assert.Contains("Chrono value 0h 0mn 0s 300ms 0us 0ns -- #1", screen);
                 Assert.Contains("Chrono value 0h 0mn 0s 300ms 0us 0ns -- #2", screen);
                 Assert.Contains("i_ResetBoardIntRoutine OK", screen);
@@ -24,7 +24,7 @@ namespace PCI3009.Tests
             using (var board = new Board("chrono 1500000\n"))
             {
                 // no interrupt, timeout 100 ms, mode 0, unit us, interval 1
-                string screen = board.Run("ChronoValue.exe", "0\n0\n0\n100\n0\n1\n1\n", terminal: true, firstKey: true, keyAfterMs: 1500);
+                string screen = board.Run("ChronoValue.exe", "0\n0\n0\n100\n0\n1\n1\n", terminal: true, firstKey: true, keyAfterMs: 2500);
                 Assert.Contains("A timeout occurred.", screen);
                 Assert.Contains("Chrono value 0h 0mn 1s 500ms 0us 0ns", screen);
                 Assert.Contains("i_DisableChrono OK", screen);

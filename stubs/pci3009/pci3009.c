@@ -1222,9 +1222,7 @@ int i_PCI3009_GetUDStatus(uint32_t handle, uint8_t *status)
 
 int i_PCI3009_GetUASStatus(uint32_t handle, uint8_t *status)
 {
-    COUNTER(handle);
-    *status = up_down(b);
-    END(0);
+    return i_PCI3009_GetUDStatus(handle, status);
 }
 
 int i_PCI3009_GetInterruptUDLatchedStatus(uint32_t handle, uint8_t *status)
