@@ -1810,9 +1810,10 @@ namespace PCI3009_NET
 
         public int i_PLFimrwareConfigure(string pc_rbfPath)
         {
-            // A null path throws NullReferenceException before the driver is called. The
-            // characters are marshalled as ANSI because of CharSet.Ansi on the import.
-            return i_PCI3009_PLFimrwareConfigure(this.dw_BoardHandle, pc_rbfPath.ToCharArray());
+            // A null path throws NullReferenceException before the driver is called. A NUL is
+            // appended so the driver gets a terminated string; the characters are marshalled as
+            // ANSI because of CharSet.Ansi on the import.
+            return i_PCI3009_PLFimrwareConfigure(this.dw_BoardHandle, pc_rbfPath.PadRight(pc_rbfPath.Length + 1, '\0').ToCharArray());
         }
 
         public int i_PLFimrwareRevision(ref Int64 pdw_Revision)

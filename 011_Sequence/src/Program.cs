@@ -146,7 +146,7 @@ namespace Sequence
                 _Buffer = Console.ReadLine();
                 if (!int.TryParse(_Buffer, out _Tmp))
                     _Tmp = 65536;
-            } while ((_Tmp < _LowLimit) || (_Tmp > 65535));
+            } while ((_Tmp <= 0) || (_Tmp > 65535));
             pw_ConvertTime = (ushort)_Tmp;
 
             //
@@ -212,7 +212,7 @@ namespace Sequence
                     _Buffer = Console.ReadLine();
                     if (!int.TryParse(_Buffer, out _Tmp))
                         _Tmp = 65536;
-                } while ((_Tmp < _LowLimit) || (_Tmp > 65535));
+                } while ((_Tmp <= 0) || (_Tmp > 65535));
                 pw_DelayTime = (ushort)_Tmp;
             }
 
@@ -261,7 +261,7 @@ namespace Sequence
             Console.Write("\nTrigger action: ");
             Console.Write("\n0) Disable trigger");
             Console.Write("\n1) One shot trigger");
-            Console.Write("\n2) One shot trigger");
+            Console.Write("\n2) Series trigger");
             do
             {
                 _Buffer = Console.ReadLine();

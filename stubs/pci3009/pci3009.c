@@ -456,6 +456,7 @@ int i_PCI3009_ResetBoardIntRoutine(uint32_t handle)
     if (!b->routine)
         END(-3);
     b->routine = NULL;
+    b->legacy_routine = 0;
     END(0);
 }
 

@@ -7,7 +7,7 @@ namespace Read1AnalogInput
     {
         /// <summary>
         /// Written by the interrupt handler and read and reset by Main. The two only communicate
-        /// through this counter and _analogValue.
+        /// through this counter, _digitalValue and _analogValue.
         /// </summary>
         public static int _interruptCount;
         public static byte _channel;
@@ -17,8 +17,9 @@ namespace Read1AnalogInput
         #region Handlers
         /// <summary>
         /// Runs when the board raises an interrupt after a conversion started with the interrupt
-        /// flag set. It converts the first value the driver delivers into _analogValue and then
-        /// increments _interruptCount, which Main polls to know the sample is ready.
+        /// flag set. It keeps the first value the driver delivers in _digitalValue, converts it
+        /// into _analogValue and then increments _interruptCount, which Main polls to know the
+        /// sample is ready.
         /// </summary>
         public static void v_Interrupt(object sender, cl_PCI3009.cl_EventHandlerArgs e)
         {
@@ -33,8 +34,9 @@ namespace Read1AnalogInput
             {
                 Console.WriteLine("\ni_AnalogInputConvertMoreDigitalToRealAnalogValues: Error = " + i32_RetVal.ToString());
             }
-            // Increment last, so Main does not see a new count before _analogValue has been
-            // written.
+            _digitalValue = e.dw_Value[0];
+            // Increment last, so Main does not see a new count before _digitalValue and
+            // _analogValue have been written.
             _interruptCount++;
         }
         #endregion
@@ -184,8 +186,7 @@ namespace Read1AnalogInput
                     }
                     Console.SetCursorPosition(x, y);
                     // The trailing spaces clear any leftover characters from a longer earlier
-                    // line. In interrupt mode, _digitalValue is whatever this read left, and the
-                    // real value comes from the handler.
+                    // line. In interrupt mode, both values come from the handler.
                     Console.Write("\nChannel {0} = 0x{1:X} = {2}              ", _channel, _digitalValue, _analogValue.ToString("0.0000"));
                 } while (!Console.KeyAvailable);
             }

@@ -174,6 +174,7 @@ namespace Utils
                 // Each pass queries board b, prints its data, and then asks which board to open.
                 for (index = 0; index < n_board; index++)
                 {
+                    b = (byte)index;
                     // Retrieves information on selected board
                     ret = PCI3009.i_GetBoardInformation(
                         b, t, identifier,

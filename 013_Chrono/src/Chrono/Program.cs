@@ -145,9 +145,9 @@ namespace Chrono
                             ret = PCI3009.i_SetChronoChlOff(channel);
                             if (ret != 0)
                             {
-                                throw new System.Exception("\ni_SetDigitalChlOff error : " + ret);
+                                throw new System.Exception("\ni_SetChronoChlOff error : " + ret);
                             }
-                            Console.Write("\ni_SetDigitalChlOff OK channel " + strChannel + " state : " + ((state) == 1 ? "ON" : "OFF"));
+                            Console.Write("\ni_SetChronoChlOff OK channel " + strChannel + " state : " + ((state) == 1 ? "ON" : "OFF"));
                         }
                     }
                 }
