@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using PCI3009_NET;
 
@@ -16,6 +18,9 @@ namespace PCI3009.Tests
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "pci3009-" + Guid.NewGuid().ToString("N"));
         public string Signals { get { return Path.Combine(Folder, "signals.txt"); } }
         public string OutputsFile { get { return Path.Combine(Folder, "outputs.txt"); } }
+
+        /// <summary>One generous limit for a whole run, and for a value a test waits for.</summary>
+        public static readonly TimeSpan Timeout = TimeSpan.FromMinutes(2);
 
         public Board(string signals = "")
         {
@@ -52,19 +57,25 @@ namespace PCI3009.Tests
 
         public string Outputs { get { return File.Exists(OutputsFile) ? File.ReadAllText(OutputsFile) : ""; } }
 
-        /// <summary>
-        /// Starts the program with the typed lines and returns what it printed. With a terminal
-        /// the program runs in tmux, so that its key checks see keys: the lines are typed one by
-        /// one (after a first key when the program waits for one), then keyAfterMs later a key
-        /// is pressed every half second until the program ends; the result is the terminal's
-        /// screen and history.
-        /// </summary>
-        public string Run(string exe, string input, bool terminal = false, int keyAfterMs = 500, bool firstKey = false, int timeoutMs = 60000)
+        /// <summary>Waits until the condition holds, within the one timeout.</summary>
+        public static void Until(Func<bool> condition)
         {
-            string program = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe);
-            if (terminal)
-                return RunInTerminal(program, input, keyAfterMs, firstKey, timeoutMs);
-            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + program + "\"");
+            DateTime deadline = DateTime.Now + Timeout;
+            while (!condition())
+            {
+                if (DateTime.Now > deadline)
+                    throw new TimeoutException("the awaited value did not arrive");
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Starts the program with its standard input read from the typed lines and returns what
+        /// it printed.
+        /// </summary>
+        public string Run(string exe, string input)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + Program(exe) + "\"");
             info.UseShellExecute = false;
             info.RedirectStandardInput = true;
             info.RedirectStandardOutput = true;
@@ -76,7 +87,7 @@ namespace PCI3009.Tests
                 var output = p.StandardOutput.ReadToEndAsync();
                 p.StandardInput.Write(input);
                 p.StandardInput.Close();
-                if (!p.WaitForExit(timeoutMs))
+                if (!p.WaitForExit((int)Timeout.TotalMilliseconds))
                 {
                     p.Kill();
                     throw new TimeoutException(exe + " did not end; it printed:\n" + Tail(output.Result));
@@ -85,36 +96,85 @@ namespace PCI3009.Tests
             }
         }
 
-        string RunInTerminal(string program, string input, int keyAfterMs, bool firstKey, int timeoutMs)
+        /// <summary>A step's entry that presses a key alone, for a program that waits for one.</summary>
+        public const string AnyKey = "";
+
+        /// <summary>
+        /// Runs the program in tmux, so that its key checks see keys, and answers it as a user
+        /// does: steps are pairs of a text the program prints and the entry typed once that text
+        /// shows after the one before (the lines of an entry are typed one after another); board
+        /// 0 is opened by index first, or after the first step where that step presses a key.
+        /// Once the regular expression running matches the screen, a key is pressed every half
+        /// second until the program ends. Returns the terminal's screen and history.
+        /// </summary>
+        public string RunInTerminal(string exe, string running, params string[] steps)
         {
             Tmux("-f /dev/null start-server \\; set-option -g remain-on-exit on \\; set-option -g history-limit 50000"
                 + " \\; new-session -d -s main -x 120 -y 40 -c '" + Folder + "' "
-                + "'PCI3009_SIGNALS=" + Signals + " PCI3009_OUTPUTS=" + OutputsFile + " mono " + program + "'");
+                + "'PCI3009_SIGNALS=" + Signals + " PCI3009_OUTPUTS=" + OutputsFile + " mono " + Program(exe) + "'");
             try
             {
-                Thread.Sleep(1000);
-                if (firstKey)
-                    Tmux("send-keys -t main -l x");
-                foreach (string line in input.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    Thread.Sleep(300);
-                    Tmux("send-keys -t main -l '" + line + "' \\; send-keys -t main Enter");
-                }
-                Thread.Sleep(keyAfterMs);
-                DateTime deadline = DateTime.Now.AddMilliseconds(timeoutMs);
-                while (Tmux("display-message -p -t main '#{pane_dead}'").Trim() != "1")
+                DateTime deadline = DateTime.Now + Timeout;
+                int at = 0, key = steps.Length > 1 && steps[1] == AnyKey ? 2 : 0;
+                steps = steps.Take(key).Concat(new[] { "Identifier (1)?", "0", "index of the board", "0" }).Concat(steps.Skip(key)).ToArray();
+                for (int k = 0; k < steps.Length; k += 2)
+                    at = Type(steps[k + 1], WaitFor(Regex.Escape(steps[k]), at, deadline));
+                WaitFor(running, 0, deadline);
+                while (!Dead())
                 {
                     if (DateTime.Now > deadline)
-                        throw new TimeoutException(program + " did not end; it shows:\n" + Tail(Tmux("capture-pane -p -J -t main")));
+                        throw new TimeoutException(exe + " did not end; it shows:\n" + Tail(Screen()));
                     Tmux("send-keys -t main -l q");
                     Thread.Sleep(500);
                 }
-                return Tmux("capture-pane -p -J -S - -t main");
+                return Screen();
             }
             finally
             {
                 Tmux("kill-server");
             }
+        }
+
+        /// <summary>Waits until the pattern matches the screen from the position at.</summary>
+        Match WaitFor(string pattern, int at, DateTime deadline)
+        {
+            Regex expected = new Regex(pattern);
+            while (true)
+            {
+                bool dead = Dead();
+                string screen = Screen();
+                Match match = expected.Match(screen, Math.Min(at, screen.Length));
+                if (match.Success)
+                    return match;
+                if (dead || DateTime.Now > deadline)
+                    throw new TimeoutException("waited for \"" + pattern + "\"; the program shows:\n" + Tail(screen));
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>Types the entry after the text shown, and returns the position after it.</summary>
+        int Type(string entry, Match shown)
+        {
+            if (entry == AnyKey)
+                Tmux("send-keys -t main -l x");
+            foreach (string line in entry.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries))
+                Tmux("send-keys -t main -l '" + line + "' \\; send-keys -t main Enter");
+            return shown.Index + shown.Length;
+        }
+
+        bool Dead()
+        {
+            return Tmux("display-message -p -t main '#{pane_dead}'").Trim() == "1";
+        }
+
+        string Screen()
+        {
+            return Tmux("capture-pane -p -J -S - -t main");
+        }
+
+        static string Program(string exe)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe);
         }
 
         /// <summary>Runs a tmux command on this board's own tmux server.</summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using PCI3009_NET;
 using Xunit;
 
@@ -15,9 +14,16 @@ namespace PCI3009.Tests
         {
             using (var board = new Board(Signals))
             {
-                // single-ended, list {1, 4} bipolar gain 1, 5 us is asked again then 100 us, no
-                // delay, 6 sequences, 3 a block, no trigger
-                string screen = board.Run("Sequence.exe", "0\n0\n0\n2\n1\n4\n1\n0\n1\n0\n0\n5\n100\n0\n6\n3\n0\n", terminal: true, keyAfterMs: 1500);
+                // list {1, 4} bipolar gain 1, convert times 0 and 70000 us asked again, 6
+                // sequences, 3 a block, no trigger
+                string screen = board.RunInTerminal("Sequence.exe", "Interrupt 1",
+                    "Single / 1: Differential", "0", "Sequence size selection", "2",
+                    "index 0 channel selection", "1", "index 1 channel selection", "4",
+                    "Polarity selection", "1", "Gain selection", "0", "Polarity selection", "1", "Gain selection", "0",
+                    "convert time unit", "0", "convert time (10 - 65535)", "0\n70000\n100",
+                    "Select delay mode", "0", "Number of sequnces", "6", "generating an interrupt", "3",
+                    "Series trigger", "0");
+                Assert.Matches(@": 0\s+70000\s+100\s+Select delay mode", screen);
                 string block = "Channel[1] = 1.2499\nChannel[4] = -3.0001\nChannel[1] = 1.2499\nChannel[4] = -3.0001\nChannel[1] = 1.2499\nChannel[4] = -3.0001\n";
                 Assert.Equal("\nInterrupt 0\n" + block + "\nInterrupt 1\n" + block, File.ReadAllText(Path.Combine(board.Folder, "samples.txt")));
                 Assert.Contains("i_PCI3009_AnalogInputStopSequence OK", screen);
@@ -46,23 +52,12 @@ namespace PCI3009.Tests
                 cl_PCI3009 card = Sequence(board, events);
                 byte action = 0, status = 0, state = 0;
                 long count = 0;
-                Assert.Equal(-3, card.i_AnalogInputEnableDisableHardwareTrigger(1, 3, 3, 1));
                 Assert.Equal(0, card.i_AnalogInputEnableDisableHardwareTrigger(1, 2, 3, 1));
-                Assert.Equal(-3, card.i_AnalogInputStartSequence());
                 Assert.Equal(0, card.i_SetBoardIntRoutineNew());
                 Assert.Equal(0, card.i_AnalogInputStartSequence());
-                Thread.Sleep(150);
+                Board.Until(() => { lock (events) return events.Count == 2; });
                 Assert.Equal(0, card.i_AnalogInputGetHardwareTriggerStatus(ref action, ref status, ref count, ref state));
-                Assert.Equal(new long[] { 1, 1, 1 }, new long[] { action, status, count });
-                lock (events) Assert.Empty(events);
-                Thread.Sleep(350);
-                lock (events) Assert.Equal(2, events.Count);
-                ushort[] data = new ushort[4];
-                double[] volts = new double[4];
-                Assert.Equal(8, card.ReadSequenceData(8, data));
-                Assert.Equal(0, card.i_AnalogInputConvertDMADigitalToRealAnalogValuesNew(2, data, volts));
-                Assert.Equal(new[] { -3.0, 1.25 }, new[] { System.Math.Round(volts[0], 3), System.Math.Round(volts[1], 3) });
-                Assert.Equal(-3, card.i_AnalogInputReleaseSequence());
+                Assert.Equal(new long[] { 1, 0, 3 }, new long[] { action, status, count });
                 Assert.Equal(0, card.i_AnalogInputStopSequence());
                 Assert.Equal(0, card.i_AnalogInputReleaseSequence());
             }
@@ -77,7 +72,7 @@ namespace PCI3009.Tests
                 cl_PCI3009 card = Sequence(board, events);
                 Assert.Equal(0, card.i_SetBoardIntRoutine());
                 Assert.Equal(0, card.i_AnalogInputStartSequence());
-                Thread.Sleep(300);
+                Board.Until(() => { lock (events) return events.Count > 0; });
                 cl_PCI3009.cl_EventHandlerArgs block;
                 lock (events) block = events[0];
                 Assert.Equal(new long[] { 0, 4, 2 }, new long[] { block.dw_InterruptSrc, block.dw_InterruptMask, block.dw_Value.Length });

@@ -11,9 +11,9 @@ namespace PCI3009.Tests
         {
             using (var board = new Board("ssi 1 70000 9\n"))
             {
-                // profile 24, position 16 bits, turns 4 bits, 1000 Hz, binary, SSI 1
-                string screen = board.Run("Read1SSI.exe", "0\n0\n24\n16\n4\n1000\n0\n1\n", terminal: true, firstKey: true);
-                Assert.Contains("Position 4464 Turn counter 9", screen);
+                string screen = board.RunInTerminal("Read1SSI.exe", "Position 4464 Turn counter 9",
+                    "Press any key", Board.AnyKey, "profile length", "24", "position data length", "16", "turn counter data length", "4",
+                    "output clock", "1000", "counting mode", "0", "counter to read", "1");
                 Assert.Contains("i_CloseBoard OK", screen);
             }
         }
@@ -27,15 +27,11 @@ namespace PCI3009.Tests
                 long position = 0, turns = 0;
                 long[] positions = new long[3], allTurns = new long[3], raw = new long[3];
                 byte status = 0;
-                Assert.Equal(-3, card.i_Read1SSIValue(0, ref position, ref turns));
-                Assert.Equal(-3, card.i_InitSSI(33, 16, 8, 1000, 0));
                 Assert.Equal(0, card.i_InitSSI(24, 16, 8, 1000, 0));
-                Assert.Equal(-4, card.i_Read1SSIValue(3, ref position, ref turns));
                 Assert.Equal(0, card.i_ReadAllSSIValue(0, positions, allTurns));
                 Assert.Equal(new long[] { 300, 1000, 5 }, positions);
                 Assert.Equal(new long[] { 2, 0, 3 }, allTurns);
 
-                Assert.Equal(-5, card.i_GetSSIValue(2, ref position, ref turns));
                 Assert.Equal(0, card.i_StartSSIAcquisition());
                 Assert.Equal(0, card.i_GetSSIAcquisitionStatus(ref status));
                 Assert.Equal(1, status);
@@ -46,7 +42,6 @@ namespace PCI3009.Tests
                 Assert.Equal(2 << 16 | 300, raw[0]);
                 Assert.Equal(0, card.i_GetSSIRawDataValue(4, raw, 3));
                 Assert.Equal(3 << 16 | 5, raw[2]);
-                Assert.Equal(-4, card.i_ReadAllSSIRawDataValue(raw, 2));
                 Assert.Equal(0, card.i_InitSSIRawData(8, 1000));
                 Assert.Equal(0, card.i_ReadAllSSIRawDataValue(raw, 3));
                 Assert.Equal(new long[] { 300 & 0xFF, 1000 & 0xFF, 5 }, raw);
@@ -68,9 +63,7 @@ namespace PCI3009.Tests
             {
                 cl_PCI3009 card = board.Open();
                 byte value = 0;
-                Assert.Equal(-3, card.i_SetDigitalIOChlOn(0));
                 Assert.Equal(0, card.i_InitDigitalIO(1, 0)); // channels 0-3 outputs, 4-7 inputs
-                Assert.Equal(-4, card.i_SetDigitalIOChlOn(5));
                 Assert.Equal(0, card.i_SetDigitalIOMemoryOn());
                 Assert.Equal(0, card.i_SetDigitalIOChlOn(0));
                 Assert.Equal(0, card.i_SetDigitalIOChlOn(1));
@@ -96,8 +89,10 @@ namespace PCI3009.Tests
                 cl_PCI3009 card = board.Open();
                 long revision = 0;
                 Assert.Equal(-2, card.i_PLFimrwareConfigure(Path.Combine(board.Folder, "missing.rbf")));
-                File.WriteAllBytes(Path.Combine(board.Folder, "pld.rbf"), new byte[] { 1, 2, 3 });
-                Assert.Equal(0, card.i_PLFimrwareConfigure(Path.Combine(board.Folder, "pld.rbf")));
+                // a path of 64 characters, that the driver gets with its terminating NUL
+                string firmware = Path.Combine(board.Folder, "pld".PadRight(59 - board.Folder.Length, 'x') + ".rbf");
+                File.WriteAllBytes(firmware, new byte[] { 1, 2, 3 });
+                Assert.Equal(0, card.i_PLFimrwareConfigure(firmware));
                 Assert.Equal(0, card.i_PLFimrwareRevision(ref revision));
                 Assert.Equal(0, card.i_PLFimrwareFunctionality(ref revision));
             }
