@@ -110,6 +110,31 @@ namespace PCI3009.Tests
         }
 
         [Fact]
+        public void EachBoardObjectGetsTheInterruptsOfItsOwnBoard()
+        {
+            using (var board = new Board(Signals))
+            {
+                cl_PCI3009 first = board.Open(), second = new cl_PCI3009();
+                Assert.Equal(0, second.i_OpenBoardViaIndex(1));
+                long raw = 0, got = -1;
+                first.b_EventHandlerInitialised = 1; // no handler yet: its event is dropped
+                second.e_EventHandlerDelegate += (sender, e) => got = e.dw_Value[0];
+                second.b_EventHandlerInitialised = 1;
+                foreach (cl_PCI3009 card in new[] { first, second })
+                {
+                    Assert.Equal(0, card.i_SetBoardIntRoutineNew());
+                    Assert.Equal(0, card.i_AnalogInputInitChannel(3, 0, 1));
+                    Assert.Equal(0, card.i_AnalogInputRead1Channel(3, 1, 10, 1, ref raw));
+                }
+                Board.Until(() => got >= 0);
+                Assert.Equal(0x4000, got);
+                Assert.Equal(0, first.i_ResetBoardIntRoutine());
+                Assert.Equal(0, second.i_ResetBoardIntRoutine());
+                Assert.Equal(0, second.i_CloseBoard());
+            }
+        }
+
+        [Fact]
         public void PotentiometersReadBackWhatWasWritten()
         {
             using (var board = new Board())

@@ -24,7 +24,8 @@ namespace PCI3009.Tests
         {
             using (var board = new Board())
             {
-                string screen = board.Run("SetMoreAnalogOutputs.exe", "0\n0\n0\n1024\n2048\n4095\n");
+                // text that is not a number is asked again
+                string screen = board.Run("SetMoreAnalogOutputs.exe", "0\n0\nten\n0\n1024\n2048\n4095\n");
                 Assert.Contains("i_AnalogOutputWriteMoreChannels OK", screen);
                 Assert.Contains("i_CloseBoard OK", screen);
                 Assert.Equal("ao 0 0 -10.00\nao 1 1024 -5.00\nao 2 2048 0.00\nao 3 4095 10.00\n", board.Outputs);
@@ -32,11 +33,11 @@ namespace PCI3009.Tests
         }
 
         [Fact]
-        public void ValueAboveTheRangeIsAskedAgain()
+        public void ValueAboveTheRangeOrNotANumberIsAskedAgain()
         {
             using (var board = new Board())
             {
-                board.Run("Set1AnalogOutput.exe", "0\n0\n1\n4096\n3000\n");
+                board.Run("Set1AnalogOutput.exe", "0\n0\n1\nten\n4096\n3000\n");
                 Assert.Equal("ao 1 3000 4.65\n", board.Outputs);
             }
         }
@@ -44,9 +45,9 @@ namespace PCI3009.Tests
         [Fact]
         public void OpenBoardListsEachBoardAndReportsAWrongIdentifier()
         {
-            using (var board = new Board("boards 2\n"))
+            using (var board = new Board())
             {
-                string screen = board.Run("ChronoValue.exe", "0\n1\n1\nPCI3009-9\n");
+                string screen = board.Run("ChronoValue.exe", "1\nPCI3009-9\n");
                 Assert.Contains("Board index:\t\t1\nIdentifier:\t\tPCI3009-1", screen);
                 Assert.Contains("i_OpenBoardViaIdentifer error -2", screen);
             }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using PCI3009_NET;
@@ -11,7 +10,8 @@ namespace PCI3009.Tests
 {
     /// <summary>
     /// Runs a program of this repository under Mono as a user runs it, against the simulated board
-    /// (stubs/pci3009), with its own signals and outputs files.
+    /// (stubs/pci3009), with its own signals and outputs files. Two boards are present, so each
+    /// program lists both before it asks once which one to open.
     /// </summary>
     public sealed class Board : IDisposable
     {
@@ -25,7 +25,7 @@ namespace PCI3009.Tests
         public Board(string signals = "")
         {
             Directory.CreateDirectory(Folder);
-            File.WriteAllText(Signals, signals);
+            File.WriteAllText(Signals, "boards 2\n" + signals);
         }
 
         /// <summary>
@@ -43,16 +43,11 @@ namespace PCI3009.Tests
 
         cl_PCI3009 card;
 
-        /// <summary>
-        /// Points the simulated board of this process at this board's files. cl_PCI3009 binds
-        /// the interrupt routine to the first instance of a process that installs it; each test
-        /// stands for a program of its own, so that binding starts empty as in a new process.
-        /// </summary>
+        /// <summary>Points the simulated board of this process at this board's files.</summary>
         public void UseHere()
         {
             Environment.SetEnvironmentVariable("PCI3009_SIGNALS", Signals);
             Environment.SetEnvironmentVariable("PCI3009_OUTPUTS", OutputsFile);
-            typeof(cl_PCI3009).GetField("v_IntFunc", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         public string Outputs { get { return File.Exists(OutputsFile) ? File.ReadAllText(OutputsFile) : ""; } }
@@ -92,7 +87,7 @@ namespace PCI3009.Tests
                     p.Kill();
                     throw new TimeoutException(exe + " did not end; it printed:\n" + Tail(output.Result));
                 }
-                return output.Result;
+                return Listed(output.Result);
             }
         }
 
@@ -127,7 +122,7 @@ namespace PCI3009.Tests
                     Tmux("send-keys -t main -l q");
                     Thread.Sleep(500);
                 }
-                return Screen();
+                return Listed(Screen());
             }
             finally
             {
@@ -189,6 +184,14 @@ namespace PCI3009.Tests
                 p.WaitForExit();
                 return output;
             }
+        }
+
+        /// <summary>Returns what the program printed once it shows that board 1 was listed.</summary>
+        static string Listed(string printed)
+        {
+            if (!printed.Contains("PCI3009-1"))
+                throw new InvalidOperationException("board 1 was not listed; the program printed:\n" + Tail(printed));
+            return printed;
         }
 
         static string Tail(string text)

@@ -17,7 +17,8 @@ namespace PCI3009.Tests
         {
             using (var board = new Board("counter 0\n"))
             {
-                string screen = board.Run("ReadWriteClearCounter.exe", "0\n0\n4294967295\n");
+                // text that is not a number is asked again
+                string screen = board.Run("ReadWriteClearCounter.exe", "0\n0\nmax\n4294967295\n");
                 Assert.Contains("i_ClearCounterValue OK\nCounter value = 0\n", screen);
                 Assert.Contains("i_Write32BitCounterValue OK\nCounter value = 4294967295\n", screen);
                 Assert.Contains("i_CloseBoard OK", screen);
@@ -49,6 +50,8 @@ namespace PCI3009.Tests
                     "Press any key", Board.AnyKey, "strobe A action level", "1", "strobe B action level", "0");
                 long[] values = Numbers(screen, @"Latch A value = (\d+)");
                 Assert.Equal(values.OrderBy(v => v), values);
+                long[] interrupts = Numbers(screen, @"interrupt counter = (\d+)");
+                Assert.Equal(interrupts.Distinct(), interrupts); // each interrupt shown once
                 Assert.Contains("i_DisableLatchInterrupt OK", screen);
             }
         }

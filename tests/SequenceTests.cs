@@ -14,16 +14,18 @@ namespace PCI3009.Tests
         {
             using (var board = new Board(Signals))
             {
-                // list {1, 4} bipolar gain 1, convert times 0 and 70000 us asked again, 6
-                // sequences, 3 a block, no trigger
+                // list {1, 4} bipolar gain 1, convert times 0 and 70000 us asked again, delay
+                // mode 1 with a delay time of 0 asked again, 6 sequences, 3 a block, no trigger
                 string screen = board.RunInTerminal("Sequence.exe", "Interrupt 1",
                     "Single / 1: Differential", "0", "Sequence size selection", "2",
                     "index 0 channel selection", "1", "index 1 channel selection", "4",
                     "Polarity selection", "1", "Gain selection", "0", "Polarity selection", "1", "Gain selection", "0",
                     "convert time unit", "0", "convert time (10 - 65535)", "0\n70000\n100",
-                    "Select delay mode", "0", "Number of sequnces", "6", "generating an interrupt", "3",
+                    "Select delay mode", "1", "delay time unit", "0", "delay time (10 - 65535)", "0\n100",
+                    "Number of sequnces", "6", "generating an interrupt", "3",
                     "Series trigger", "0");
                 Assert.Matches(@": 0\s+70000\s+100\s+Select delay mode", screen);
+                Assert.Matches(@"delay time \(10 - 65535\): 0\s+100\s+Number of sequence", screen);
                 string block = "Channel[1] = 1.2499\nChannel[4] = -3.0001\nChannel[1] = 1.2499\nChannel[4] = -3.0001\nChannel[1] = 1.2499\nChannel[4] = -3.0001\n";
                 Assert.Equal("\nInterrupt 0\n" + block + "\nInterrupt 1\n" + block, File.ReadAllText(Path.Combine(board.Folder, "samples.txt")));
                 Assert.Contains("i_PCI3009_AnalogInputStopSequence OK", screen);

@@ -11,8 +11,9 @@ namespace PCI3009.Tests
         {
             using (var board = new Board("ssi 1 70000 9\n"))
             {
+                // text that is not a number is asked again
                 string screen = board.RunInTerminal("Read1SSI.exe", "Position 4464 Turn counter 9",
-                    "Press any key", Board.AnyKey, "profile length", "24", "position data length", "16", "turn counter data length", "4",
+                    "Press any key", Board.AnyKey, "profile length", "ten\n24", "position data length", "16", "turn counter data length", "4",
                     "output clock", "1000", "counting mode", "0", "counter to read", "1");
                 Assert.Contains("i_CloseBoard OK", screen);
             }

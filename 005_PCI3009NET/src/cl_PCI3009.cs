@@ -900,7 +900,7 @@ namespace PCI3009_NET
         /// <summary>
         /// Local variable, used by the Event handler
         /// </summary>
-        private static v_FunctionName v_IntFunc;
+        private v_FunctionName v_IntFunc;
 
         /// <summary>
         /// 0 after i_SetBoardIntRoutine, 1 after i_SetBoardIntRoutineNew. The callback reads it to
@@ -921,9 +921,9 @@ namespace PCI3009_NET
         {
             // Runs inside the driver's callback, reached through the delegate in v_IntFunc. It
             // copies what the driver points at into a new cl_EventHandlerArgs and raises
-            // e_EventHandlerDelegate only while b_EventHandlerInitialised is 1. With any other
-            // value the interrupt is dropped, after the arguments object has already been
-            // allocated.
+            // e_EventHandlerDelegate only while b_EventHandlerInitialised is 1 and a handler is
+            // subscribed. Otherwise the interrupt is dropped, after the arguments object has
+            // already been allocated.
             cl_EventHandlerArgs Args = new cl_EventHandlerArgs();
 
             int c;
@@ -1050,8 +1050,8 @@ namespace PCI3009_NET
                     }
                 }
             
-                // call the event-handler
-                this.e_EventHandlerDelegate(this, Args);
+                // call the event-handler, if one is subscribed
+                this.e_EventHandlerDelegate?.Invoke(this, Args);
             }
         }
 
@@ -1158,10 +1158,9 @@ namespace PCI3009_NET
             // buffer-full interrupt.
             b_NewInterrupt = 0;
 
-            // The delegate is kept in a static field so the garbage collector cannot reclaim it
-            // while the driver still holds its function pointer. It is created only while the
-            // field is null, so it stays bound to the instance that registered first, and later
-            // instances pass that same delegate.
+            // The delegate is kept in a field of this instance so the garbage collector cannot
+            // reclaim it while the driver still holds its function pointer. Each instance passes
+            // its own delegate, so each board's interrupts reach the instance that opened it.
             if (v_IntFunc == null)
             {
                 v_IntFunc = new v_FunctionName(this.v_InterruptFunction);
@@ -1195,8 +1194,8 @@ namespace PCI3009_NET
 
             
 
-            // This is the same static delegate as in i_SetBoardIntRoutine, so registering through
-            // either entry point reuses it once it exists.
+            // This is the same delegate as in i_SetBoardIntRoutine, so registering through either
+            // entry point reuses it once it exists.
             if (v_IntFunc == null)
             {
                 v_IntFunc = new v_FunctionName(this.v_InterruptFunction);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 
 using PCI3009_NET;
 using Utils;
@@ -13,9 +14,9 @@ namespace Sequence
 
         /// <summary>
         /// This queue holds raw data blocks filled by the interrupt handler and drained by the main
-        /// loop.
+        /// loop. The two run on different threads, so the queue is a concurrent one.
         /// </summary>
-        static Queue<ushort[]> interruptValues = new Queue<ushort[]>();
+        static ConcurrentQueue<ushort[]> interruptValues = new ConcurrentQueue<ushort[]>();
 
         /// <summary>
         /// Value 0 means keep running. 1 means driver FIFO overflow, 2 means PLD FIFO overflow, and
@@ -508,6 +509,8 @@ namespace Sequence
             // cleanup safely.
             if (!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -914,7 +917,8 @@ namespace Sequence
                             //
                             // Conversion DMA digital value to analog value
                             //
-                            ushort[] w_Data = interruptValues.Dequeue();
+                            ushort[] w_Data;
+                            interruptValues.TryDequeue(out w_Data);
                             double[] d_BufferReal = new double[w_Data.Length];
                             ushort[] w_BufferDMA = new ushort[w_Data.Length];
                             // The conversion is given a separate copy of the dequeued block, so
@@ -948,10 +952,11 @@ namespace Sequence
                             }
                             interruptCounter++;
                         }
-                        // The key is only checked, not read, so the loop stops without consuming
-                        // it.
+                        // The key that stops the loop is read, so the final key wait waits for a
+                        // new one.
                         if (Console.KeyAvailable)
                         {
+                            Console.ReadKey(true);
                             break;
                         }
                     }

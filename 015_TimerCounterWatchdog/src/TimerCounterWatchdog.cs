@@ -40,7 +40,7 @@ namespace TimerCounterWatchdog
         {
             if (e.dw_InterruptSrc == 4)
             {
-                if ((e.dw_InterruptMask & 3) != 0)
+                if ((e.dw_InterruptMask & 7) != 0)
                     interruptCounter[0]++;
                 else if ((e.dw_InterruptMask & 56) != 0)
                     interruptCounter[1]++;
@@ -119,6 +119,9 @@ namespace TimerCounterWatchdog
             }
             catch (Exception ex)
             {
+                // Polling stops, so a failing read shows one box and not one each tick; Start
+                // polls again.
+                timerDisplayTimer.Stop();
                 MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }

@@ -28,6 +28,8 @@ namespace AutoRefresh
             // Open an instance of PCI3009
             if (!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -50,22 +52,21 @@ namespace AutoRefresh
                 Code = PCI3009.i_AnalogInputInitMode(Utils.Utils.getAnalogInputMode());
                 if (Code == -1)
                 {
-                    Console.Write("\ni_AnalogInputInitMode: The handle parameter of the board is wrong");
+                    throw new Exception("\ni_AnalogInputInitMode: The handle parameter of the board is wrong");
                 }
                 else if (Code == -2)
                 {
-                    Console.Write("\ni_AnalogInputInitMode: Wrong single/diff mode");
+                    throw new Exception("\ni_AnalogInputInitMode: Wrong single/diff mode");
                 }
                 else if (Code == -3)
                 {
-                    Console.Write("\ni_AnalogInputInitMode: A conversion is already started");
+                    throw new Exception("\ni_AnalogInputInitMode: A conversion is already started");
                 }
                 else if (Code != 0)
                 {
-                    Console.Write("\ni_AnalogInputInitChannel: Error = {0}", Code);
+                    throw new Exception("\ni_AnalogInputInitMode: Error = " + Code);
                 }
-                // Error codes from the mode setup are only printed. Execution carries on and "OK"
-                // is still printed.
+                // Error codes from the mode setup end the acquisition like those of the steps below.
                 Console.Write("\ni_AnalogInputInitMode OK");
 
                 for (byte i = 0; i < countChannels; i++)
@@ -175,6 +176,8 @@ namespace AutoRefresh
 
                 }
                 while (Console.KeyAvailable == false);
+                // The key that stopped the loop is read, so the final key wait waits for a new one.
+                Console.ReadKey(true);
 
             }
             catch (Exception e)

@@ -11,8 +11,7 @@ namespace Utils
     {
         /// <summary>
         /// Prompts repeatedly until the value lies within [low, high]. Unparsable input leaves
-        /// parameter unchanged, so an invalid starting value makes the loop ask again. The caller's
-        /// initial value counts as an answer if it is already in range.
+        /// parameter unchanged and is asked for again.
         /// </summary>
         public static void getParameter<T>(
             string displayString,
@@ -21,23 +20,28 @@ namespace Utils
             T high)
             where T : IComparable
         {
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 string tmp = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (tmp == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
-                    // Convert.ChangeType throws on text that does not fit T, including null at end
-                    // of input. The exception is swallowed and the range check decides whether to
-                    // ask again.
+                    // Convert.ChangeType throws on text that does not fit T. The exception is
+                    // swallowed and the prompt is shown again.
                     parameter = (T)Convert.ChangeType(tmp, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception)
                 {
 
                 }
 
-            } while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            } while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
         }
 
         public static byte getChannelCount()
@@ -175,7 +179,8 @@ namespace Utils
                 byte irqInterrupt = 0;
                 UInt32 moduleConfiguration = 0, revision = 0;
 
-                // The open prompt is inside the loop, so it is asked once per listed board.
+                // Every board is listed first. The open prompt follows the loop, so it is asked
+                // once.
                 for (int i = 0; i < nbOfBoards; i++)
                 {
                     boardIndex = (byte)i;
@@ -202,35 +207,34 @@ namespace Utils
                         + " version : " + Convert.ToChar((moduleConfiguration >> 8) & 0xFF)
                         + Convert.ToChar(moduleConfiguration & 0xFF));
                     Console.WriteLine("Revision :\t\t" + getRevision(revision));
-
-                    byte openOption = 0;
-                    getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref openOption, 0, 1);
-
-                    if (openOption == 0)
-                    {
-                        byte boardIndexToOpen = 0;
-                        // The upper bound nbOfBoards - 1 limits the choice to the listed indices.
-                        // For example, 3 boards allow 0 to 2.
-                        getParameter<byte>("Enter the index of the board (0" + (nbOfBoards > 1 ? " to " + (nbOfBoards - 1) : "") + ")\n", ref boardIndexToOpen, 0, (byte)(nbOfBoards - 1));
-                        Code = PCI3009.i_OpenBoardViaIndex(boardIndexToOpen);
-                        if (Code != 0)
-                            throw new Exception("i_OpenBoardViaIndex error " + Code);
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        String _identifier = Console.ReadLine();
-                        Code = PCI3009.i_OpenBoardViaIdentifer(_identifier);
-                        if (Code != 0)
-                            throw new Exception("i_OpenBoardViaIdentifer error " + Code);
-                    }
-
-                    // This reuses IP_firmwareVersion, overwriting the DLL version read earlier.
-                    Code = PCI3009.i_GetDeviceDriverVersion(ref IP_firmwareVersion);
-                    if (Code != 0)
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + Code);
-                    Console.WriteLine("\nDevice driver version: \t" + ((IP_firmwareVersion >> 16) & 0x0000FFFF).ToString("X4") + "-" + (IP_firmwareVersion & 0x0000FFFF).ToString("X4"));
                 }
+                byte openOption = 0;
+                getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref openOption, 0, 1);
+
+                if (openOption == 0)
+                {
+                    byte boardIndexToOpen = 0;
+                    // The upper bound nbOfBoards - 1 limits the choice to the listed indices.
+                    // For example, 3 boards allow 0 to 2.
+                    getParameter<byte>("Enter the index of the board (0" + (nbOfBoards > 1 ? " to " + (nbOfBoards - 1) : "") + ")\n", ref boardIndexToOpen, 0, (byte)(nbOfBoards - 1));
+                    Code = PCI3009.i_OpenBoardViaIndex(boardIndexToOpen);
+                    if (Code != 0)
+                        throw new Exception("i_OpenBoardViaIndex error " + Code);
+                }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    String _identifier = Console.ReadLine();
+                    Code = PCI3009.i_OpenBoardViaIdentifer(_identifier);
+                    if (Code != 0)
+                        throw new Exception("i_OpenBoardViaIdentifer error " + Code);
+                }
+
+                // This reuses IP_firmwareVersion, overwriting the DLL version read earlier.
+                Code = PCI3009.i_GetDeviceDriverVersion(ref IP_firmwareVersion);
+                if (Code != 0)
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + Code);
+                Console.WriteLine("\nDevice driver version: \t" + ((IP_firmwareVersion >> 16) & 0x0000FFFF).ToString("X4") + "-" + (IP_firmwareVersion & 0x0000FFFF).ToString("X4"));
             }
             catch (Exception e)
             {

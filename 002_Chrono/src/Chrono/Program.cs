@@ -153,6 +153,8 @@ namespace Chrono
                 //==============
                 if (Utils.Utils.openBoard(PCI3009) == false)
                 {
+                    // A step of openBoard after the open may have failed, so the board is closed.
+                    PCI3009.i_CloseBoard();
                     // Waits for a key so the error message stays visible before the program exits.
                     Console.ReadKey();
                     return;
@@ -165,7 +167,7 @@ namespace Chrono
                 if (enableInterrupt != 0)
                 {
                     // Attach the application handler to the event,
-                    // if the EventHandler isn't defined the EasyIrqProcessThread will crash.
+                    // if the EventHandler isn't defined the interrupts are dropped.
                     //============
                     interruptConfiguration = new Program(PCI3009);
 
@@ -201,6 +203,9 @@ namespace Chrono
                     //======================
                     if ((enableInterrupt != 0) && (interruptConfiguration.i_InterruptCounter > localInterruptCounter))
                     {
+                        // The count is taken before the value, so an interrupt arriving meanwhile
+                        // is shown on a later pass.
+                        localInterruptCounter =  interruptConfiguration.i_InterruptCounter;
                         iReturnValue = PCI3009.i_ConvertChronoValue(interruptConfiguration.dw_ChronoValue,
                                                                     ref dw_Hours,
                                                                     ref b_Minutes,
@@ -216,8 +221,7 @@ namespace Chrono
                                       ui_mSeconds,
                                       ui_uSeconds,
                                       ui_nSeconds,
-                                      interruptConfiguration.i_InterruptCounter);
-                        localInterruptCounter =  interruptConfiguration.i_InterruptCounter;
+                                      localInterruptCounter);
                     }
                     else if (enableInterrupt != 0)
                     {

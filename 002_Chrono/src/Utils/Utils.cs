@@ -16,22 +16,27 @@ namespace Utils
             where T : IComparable
         {
             // Loops until the value lies within [low, high] inclusive. Input that fails conversion
-            // leaves the parameter at its previous value, so if that starting value is already in
-            // range, a bad entry is accepted silently instead of asking again.
+            // leaves the parameter at its previous value and is asked for again.
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 String input = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (input == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Convert.ChangeType uses the current culture and throws on empty, non-numeric
                     // or overflowing input, for example "300" for a byte. The catch swallows these
-                    // failures so the loop can re-check the range.
+                    // failures so the loop asks again.
                     parameter = (T)Convert.ChangeType(input, typeof(T));
+                    parsed = true;
                 }
                 catch(Exception)
                 { }
-            } while ((parameter.CompareTo(low) < 0) || (parameter.CompareTo(high) > 0));
+            } while (!parsed || (parameter.CompareTo(low) < 0) || (parameter.CompareTo(high) > 0));
         }
 
 
@@ -245,8 +250,8 @@ namespace Utils
                 ModuleConfiguration = 0;
                 Revision = 0;
 
-                // Each pass queries board i. Each pass also asks the user to open a board and
-                // reads the driver version.
+                // Each pass queries board i. After the loop the user opens one board, and the
+                // driver version is read.
                 for (Int32 i = 0; i < b_NumberOfBoards; i++)
                 {
                     b_BoardIndex = (Byte)i;
@@ -285,47 +290,46 @@ namespace Utils
                     // characters, high byte first.
                     Console.WriteLine("Module configuration:\t" + getModule(ModuleConfiguration) + " version : " + Convert.ToChar((ModuleConfiguration >> 8) & 0xFF) + Convert.ToChar(ModuleConfiguration & 0xFF));
                     Console.WriteLine("Revision :\t\t" + getRevision(Revision));
-
-                    // Open the board.
-                    //================
-                    b_OpenMethod = 0;
-                    getParameter<Byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref b_OpenMethod, 0, 1);
-                    if (b_OpenMethod == 0)
-                    {
-                        b_SelectIndex = 0;
-                        // The upper bound b_NumberOfBoards - 1 is never negative here, because
-                        // zero boards was rejected above.
-                        getParameter<Byte>("Enter the index of the board (0" + ((b_NumberOfBoards > 1) ? " to " + (b_NumberOfBoards - 1) : "") + ")\n", ref b_SelectIndex, 0, (Byte)(b_NumberOfBoards - 1));
-                        // Open board in function of the index
-                        //==============
-                        iReturnValue = PCI3009.i_OpenBoardViaIndex(b_SelectIndex);
-                        if (iReturnValue != 0)
-                        {
-                            throw new System.Exception("i_OpenBoardViaIndex error " + iReturnValue);
-                        }
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        // Open board in function of the identifier
-                        //==============
-                        s_SelectIdentifier = Console.ReadLine();
-                        iReturnValue = PCI3009.i_OpenBoardViaIdentifer(s_SelectIdentifier);
-                        if (iReturnValue != 0)
-                        {
-                            throw new System.Exception("i_OpenBoardViaIdentifer error " + iReturnValue);
-                        }
-                    }
-                    // Get the device driver version.
-                    //===============================
-                    iReturnValue = PCI3009.i_GetDeviceDriverVersion(ref DLLVersion);
+                }
+                // Open the board.
+                //================
+                b_OpenMethod = 0;
+                getParameter<Byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref b_OpenMethod, 0, 1);
+                if (b_OpenMethod == 0)
+                {
+                    b_SelectIndex = 0;
+                    // The upper bound b_NumberOfBoards - 1 is never negative here, because
+                    // zero boards was rejected above.
+                    getParameter<Byte>("Enter the index of the board (0" + ((b_NumberOfBoards > 1) ? " to " + (b_NumberOfBoards - 1) : "") + ")\n", ref b_SelectIndex, 0, (Byte)(b_NumberOfBoards - 1));
+                    // Open board in function of the index
+                    //==============
+                    iReturnValue = PCI3009.i_OpenBoardViaIndex(b_SelectIndex);
                     if (iReturnValue != 0)
                     {
-                        throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + iReturnValue);
+                        throw new System.Exception("i_OpenBoardViaIndex error " + iReturnValue);
                     }
-
-                    Console.WriteLine("\nDevice driver version: \t" + ((DLLVersion >> 16) & 0xFFFF).ToString("X4") + "-" + (DLLVersion & 0xFFFF).ToString("X4"));
                 }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    // Open board in function of the identifier
+                    //==============
+                    s_SelectIdentifier = Console.ReadLine();
+                    iReturnValue = PCI3009.i_OpenBoardViaIdentifer(s_SelectIdentifier);
+                    if (iReturnValue != 0)
+                    {
+                        throw new System.Exception("i_OpenBoardViaIdentifer error " + iReturnValue);
+                    }
+                }
+                // Get the device driver version.
+                //===============================
+                iReturnValue = PCI3009.i_GetDeviceDriverVersion(ref DLLVersion);
+                if (iReturnValue != 0)
+                {
+                    throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + iReturnValue);
+                }
+
+                Console.WriteLine("\nDevice driver version: \t" + ((DLLVersion >> 16) & 0xFFFF).ToString("X4") + "-" + (DLLVersion & 0xFFFF).ToString("X4"));
             }
             catch (System.Exception ex)
             {

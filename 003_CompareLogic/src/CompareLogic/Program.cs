@@ -38,6 +38,8 @@ namespace CompareLogic
             //Open the board
             if (!Utils.Utils.openBoard(PCI30009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI30009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -62,9 +64,8 @@ namespace CompareLogic
             //Initialise each channel
             if (err == 0)
             {
-                // Stops at the first channel that fails, because the loop writes err on every pass
-                // but does not break.
-                for (channel = 0; channel < channelCount; channel++)
+                // Stops at the first channel that fails, so its error is the one kept.
+                for (channel = 0; (channel < channelCount) && (err == 0); channel++)
                 {
                     // Every channel must be set up here before compare logic can be set on it,
                     // since compare logic setup reports -3 for a channel that is not set up.
@@ -85,9 +86,8 @@ namespace CompareLogic
             //Initialise compare logic parameters for all channels
             if (err == 0)
             {
-                // A failure on one channel is overwritten if a later channel succeeds, because err
-                // is assigned on every pass.
-                for (channel = 0; channel < channelCount; channel++)
+                // Stops at the first channel that fails, so a later channel cannot hide its error.
+                for (channel = 0; (channel < channelCount) && (err == 0); channel++)
                 {
                     // The same levels and values are used for all four channels.
                     err = PCI30009.i_AnalogInputInitCompareLogic(channel, 3, 10, 3, 12);//Set compare level A to 3 with value 10 and compare level B to 3 with value 12
@@ -224,12 +224,15 @@ namespace CompareLogic
                             }
                         }
                     }
-                    // A pressed key is only detected here, not read, so it ends the loop after the
-                    // whole pass of four channels.
+                    // A pressed key is detected here, so it ends the loop after the whole pass of
+                    // four channels.
                     if ((err != 0) || (Console.KeyAvailable))
                         openFlag = 1;
                 }
                 while (openFlag == 0);
+                // The key that stopped the loop is read, so the final key wait waits for a new one.
+                if (Console.KeyAvailable)
+                    Console.ReadKey(true);
             }
             //close the file
             fileStream.Close();

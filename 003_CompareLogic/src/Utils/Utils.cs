@@ -13,28 +13,33 @@ namespace Utils
     {
         /// <summary>
         /// Asks again until parameter lies in [low, high] inclusive. Input that cannot be converted
-        /// to T leaves parameter unchanged, and the range test on that value decides whether to ask
-        /// again.
+        /// to T leaves parameter unchanged and is asked for again.
         /// </summary>
         public static void getParameter<T>(string displayString, ref T parameter, T low, T high)
             where T : IComparable
         {
+            bool parsed;
             do //continue as long as the value entered by the user is not in [low, high]
             {
                 Console.Write(displayString);
                 String lineRead;
                 lineRead = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (lineRead == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Convert.ChangeType uses the current culture and throws on empty, non-numeric
                     // or out-of-range text.
                     parameter = (T) Convert.ChangeType(lineRead, typeof(T)); 
+                    parsed = true;
                 }
                 catch (Exception)
                 {
                 }
             }
-            while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0); 
+            while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0); 
         }  
 
         public static byte getChannelCount()
@@ -176,38 +181,37 @@ namespace Utils
                     Console.WriteLine("Interrupt line:\t\t" + interruptLine);
                     Console.WriteLine("Module configuration:\t" + getModule(moduleConfiguration) + " version : " + Convert.ToChar(((moduleConfiguration >> 8) & 0xff)) + Convert.ToChar((moduleConfiguration & 0xff)));
                     Console.WriteLine("Revision :\t\t" + getRevision(revision));
-
-                    byte option = 0;
-                    getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref option, 0, 1);
-
-                    if (option == 0)
-                    {
-                        byte deviceIndex = 0;
-                        // The upper limit is numberOfBoards - 1, which is at least 0 because of
-                        // the check above.
-                        getParameter<byte>("Enter the index of the board (0" + ((numberOfBoards > 1) ? " to " + (numberOfBoards - 1).ToString() : "") + ")\n", ref deviceIndex, 0, (byte)(numberOfBoards - 1));
-
-                        err = PCI3009.i_OpenBoardViaIndex(deviceIndex);
-                        if (err != 0)
-                            throw new Exception("i_OpenBoardViaIndex error " + err.ToString());
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        string lineRead;
-                        lineRead = Console.ReadLine();
-                        // The text is passed unchanged, with no trimming or checking.
-                        err = PCI3009.i_OpenBoardViaIdentifer(lineRead); 
-                        if (err != 0)
-                            throw new Exception("i_OpenBoardViaIdentifer error " + err.ToString());
-                    }
-                    // Called only after a board is opened, and it reuses version from the DLL
-                    // query.
-                    err = PCI3009.i_GetDeviceDriverVersion(ref version);
-                    if (err != 0)
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + err.ToString());                  
-                    Console.WriteLine("\nDevice driver version: \t" + ((version >> 16) & 0xffff).ToString("X4") + "-" + (version & 0xffff).ToString("X4"));
                 }
+                byte option = 0;
+                getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref option, 0, 1);
+
+                if (option == 0)
+                {
+                    byte deviceIndex = 0;
+                    // The upper limit is numberOfBoards - 1, which is at least 0 because of
+                    // the check above.
+                    getParameter<byte>("Enter the index of the board (0" + ((numberOfBoards > 1) ? " to " + (numberOfBoards - 1).ToString() : "") + ")\n", ref deviceIndex, 0, (byte)(numberOfBoards - 1));
+
+                    err = PCI3009.i_OpenBoardViaIndex(deviceIndex);
+                    if (err != 0)
+                        throw new Exception("i_OpenBoardViaIndex error " + err.ToString());
+                }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    string lineRead;
+                    lineRead = Console.ReadLine();
+                    // The text is passed unchanged, with no trimming or checking.
+                    err = PCI3009.i_OpenBoardViaIdentifer(lineRead); 
+                    if (err != 0)
+                        throw new Exception("i_OpenBoardViaIdentifer error " + err.ToString());
+                }
+                // Called only after a board is opened, and it reuses version from the DLL
+                // query.
+                err = PCI3009.i_GetDeviceDriverVersion(ref version);
+                if (err != 0)
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + err.ToString());                  
+                Console.WriteLine("\nDevice driver version: \t" + ((version >> 16) & 0xffff).ToString("X4") + "-" + (version & 0xffff).ToString("X4"));
             }
             catch (Exception e)
             {

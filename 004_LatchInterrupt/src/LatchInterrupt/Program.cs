@@ -107,6 +107,7 @@ namespace LatchInterrupt {
             // Variable declaration
 
             byte b_StopEvent = 0;
+            int i_ShownInterruptCounter = 0;
 
             byte ExternalStrobeAAction = 0;
             byte ExternalStrobeBAction = 0;
@@ -141,8 +142,8 @@ namespace LatchInterrupt {
             //--------------------------------
             if (Utils.Utils.openBoard(PCI3009) == false)
             {
-                // The board is never marked open on this path, so nothing is closed before
-                // returning.
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -245,7 +246,8 @@ namespace LatchInterrupt {
                     }
                     catch (Exception e)
                     {
-
+                        // Out of range, so the level is asked for again
+                        ExternalStrobeAAction = byte.MaxValue;
                     }
                 }
                 while (ExternalStrobeAAction < 0 || ExternalStrobeAAction >= 2);
@@ -323,7 +325,8 @@ namespace LatchInterrupt {
                     }
                     catch (Exception e)
                     {
-
+                        // Out of range, so the level is asked for again
+                        ExternalStrobeBAction = byte.MaxValue;
                     }
                 }
                 while (ExternalStrobeBAction < 0 || ExternalStrobeBAction >= 2);
@@ -477,19 +480,24 @@ namespace LatchInterrupt {
                 // Any key pressed ?
                 // +++++++++++++++++++++++++
                 if(Console.KeyAvailable)
+                {
+                    // The key is read, so the final key wait waits for a new one.
+                    Console.ReadKey(true);
                     b_StopEvent = 1;
+                }
 
                 //--------------------------------
-                // If an interrupt occur
+                // If an interrupt occur since the last display
                 // +++++++++++++++++++++++++
-                if(interruptClient.i_InterruptCounter > 0)
+                if(interruptClient.i_InterruptCounter > i_ShownInterruptCounter)
                 {
+                    i_ShownInterruptCounter = interruptClient.i_InterruptCounter;
                     //--------------------------------
                     // Display latch result
                     // +++++++++++++++++++++++++
                     
                     Console.Write("\nCounter Latch A value = {0} Counter Latch B value = {1} interrupt counter = {2} ", 
-                                   interruptClient.dw_CounterAValue, interruptClient.dw_CounterBValue, interruptClient.i_InterruptCounter);
+                                   interruptClient.dw_CounterAValue, interruptClient.dw_CounterBValue, i_ShownInterruptCounter);
 
                     
 

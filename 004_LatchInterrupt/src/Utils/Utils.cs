@@ -15,25 +15,30 @@ namespace Utils
         /// <param name="parameter"></param>
         public static void getParameter<T>(string displayString, ref T parameter, T low, T high) where T : IComparable
         {
-            // The loop only ends once the current value lies within low..high, both inclusive.
-            // Input that fails to convert is silently ignored and leaves the old value, so an
-            // initial value already in range ends the loop on the first pass whatever is typed.
+            // The loop only ends once the entered value lies within low..high, both inclusive.
+            // Input that fails to convert leaves the old value and is asked for again.
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 string strData = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (strData == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Convert.ChangeType throws on empty, non-numeric or out-of-range text, for
-                    // example "300" for a byte. The catch keeps the previous value and the range
-                    // check decides whether to prompt again.
+                    // example "300" for a byte. The catch keeps the previous value and the loop
+                    // prompts again.
                     parameter = (T)Convert.ChangeType(strData, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception e)
                 {
                 }
             }
-            while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
         }
 
         public static byte getChannelCount()
@@ -217,8 +222,8 @@ namespace Utils
                 dw_ModuleConfiguration = 0;
                 dw_Revision = 0;
 
-                // Each pass reads the information of board i. Each pass also asks which board to
-                // open and opens it.
+                // Each pass reads the information of board i. After the loop the user is asked
+                // once which board to open, and it is opened.
                 for (i = 0; i < b_NumberOfBoards; i++)
                 {
                     b_BoardIndex = (byte)i;
@@ -261,41 +266,40 @@ namespace Utils
                                       " version : " + Convert.ToChar((dw_ModuleConfiguration >> 8) & 0xFF) + Convert.ToChar((dw_ModuleConfiguration) & 0xFF));
 
                     Console.WriteLine("Revision :\t\t" + getRevision(dw_Revision));
-
-                    b_Select = 0;
-
-                    getParameter("Do you want to open board via Index (0) or via Identifier (1)?\n", ref b_Select, (byte)0, (byte)1);
-
-                    if (b_Select == 0)
-                    {
-                        b_Index = 0;
-                        // Valid indexes run from 0 to b_NumberOfBoards - 1. The " to n" part of
-                        // the prompt is shown only when more than one board exists.
-                        getParameter("Enter the index of the board (0" + (b_NumberOfBoards > 1 ? " to "+(b_NumberOfBoards-1) : "") + ")\n", ref b_Index, (byte)0, (byte)(b_NumberOfBoards-1));
-                        i_Error = PCI3009.i_OpenBoardViaIndex(b_Index);
-
-                        // Error analyse
-                        // +++++++++++++
-                        if (i_Error != 0)
-                            throw new Exception("i_OpenBoardViaIndex error " + i_Error);
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        par_DevIndentifier = Console.ReadLine();
-                        i_Error = PCI3009.i_OpenBoardViaIdentifer(par_DevIndentifier);
-                        if (i_Error != 0)
-                            throw new Exception("i_OpenBoardViaIdentifer error " + i_Error);
-                    }
-
-                    //Read the version of the device driver
-                    // ++++++++++++++++++++++++++++
-                    i_Error = PCI3009.i_GetDeviceDriverVersion(ref dw_BoardVersion);
-                    if (i_Error != 0)
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i_Error);
-
-                    Console.WriteLine("\nDevice driver version: \t" + (((dw_BoardVersion >> 16) & 0xFFFF).ToString("X4") + "-" + ((dw_BoardVersion) & 0xFFFF).ToString("X4")));
                 }
+                b_Select = 0;
+
+                getParameter("Do you want to open board via Index (0) or via Identifier (1)?\n", ref b_Select, (byte)0, (byte)1);
+
+                if (b_Select == 0)
+                {
+                    b_Index = 0;
+                    // Valid indexes run from 0 to b_NumberOfBoards - 1. The " to n" part of
+                    // the prompt is shown only when more than one board exists.
+                    getParameter("Enter the index of the board (0" + (b_NumberOfBoards > 1 ? " to "+(b_NumberOfBoards-1) : "") + ")\n", ref b_Index, (byte)0, (byte)(b_NumberOfBoards-1));
+                    i_Error = PCI3009.i_OpenBoardViaIndex(b_Index);
+
+                    // Error analyse
+                    // +++++++++++++
+                    if (i_Error != 0)
+                        throw new Exception("i_OpenBoardViaIndex error " + i_Error);
+                }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    par_DevIndentifier = Console.ReadLine();
+                    i_Error = PCI3009.i_OpenBoardViaIdentifer(par_DevIndentifier);
+                    if (i_Error != 0)
+                        throw new Exception("i_OpenBoardViaIdentifer error " + i_Error);
+                }
+
+                //Read the version of the device driver
+                // ++++++++++++++++++++++++++++
+                i_Error = PCI3009.i_GetDeviceDriverVersion(ref dw_BoardVersion);
+                if (i_Error != 0)
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i_Error);
+
+                Console.WriteLine("\nDevice driver version: \t" + (((dw_BoardVersion >> 16) & 0xFFFF).ToString("X4") + "-" + ((dw_BoardVersion) & 0xFFFF).ToString("X4")));
             }
             catch(Exception e)
             {

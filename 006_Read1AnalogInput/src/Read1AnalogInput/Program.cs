@@ -52,6 +52,8 @@ namespace Read1AnalogInput
             // open and initialize the PCI-3009
             if (!Utils.Utils.openBoard(_PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                _PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -189,6 +191,8 @@ namespace Read1AnalogInput
                     // line. In interrupt mode, both values come from the handler.
                     Console.Write("\nChannel {0} = 0x{1:X} = {2}              ", _channel, _digitalValue, _analogValue.ToString("0.0000"));
                 } while (!Console.KeyAvailable);
+                // The key that stopped the loop is read, so the final key wait waits for a new one.
+                Console.ReadKey(true);
             }
             catch (Exception e)
             {

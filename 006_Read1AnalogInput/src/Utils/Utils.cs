@@ -8,28 +8,33 @@ namespace Utils
     {
         /// <summary>
         /// Asks repeatedly until the value lies in [low, high], both ends included. If the text
-        /// cannot be converted, the exception is swallowed and the previous value stays. That
-        /// previous value is still range-checked, so a starting value already inside the range is
-        /// accepted on bad input.
+        /// cannot be converted, the exception is swallowed, the previous value stays and the
+        /// question is asked again.
         /// </summary>
         public static void getParameter<T>(string displayString, ref T parameter, T low, T high)
             where T : System.IComparable
         {
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 string stringValue = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (stringValue == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Convert.ChangeType throws on empty, non-numeric or out-of-type text, for
-                    // example "300" for a byte. That case is handled by keeping the old value.
+                    // example "300" for a byte. That case keeps the old value and asks again.
                     parameter = (T)Convert.ChangeType(stringValue, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception)
                 {
                 }
             }
-            while (!(((parameter).CompareTo(low) >= 0) && ((parameter).CompareTo(high) <= 0)));
+            while (!parsed || !(((parameter).CompareTo(low) >= 0) && ((parameter).CompareTo(high) <= 0)));
         }
 
         public static byte getChannelCount()
@@ -214,39 +219,39 @@ namespace Utils
                     // Bits 8 to 15 and bits 0 to 7 are each printed as one character.
                     Console.WriteLine("Module configuration:\t" + getModule(u32_ModuleConfiguration) + " version : " + Convert.ToChar((u32_ModuleConfiguration >> 8) & 0xFF) + Convert.ToChar(u32_ModuleConfiguration & 0xFF));
                     Console.WriteLine("Revision :\t\t" + getRevision(u32_Revision));
-                    byte openType = 0;
-                    getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref openType, 0, 1);
-                    if (openType == 0)
-                    {
-                        byte u8_BoardIndex = 0;
-                        // The upper bound is u8_Nbrofboard - 1, which is at least 0 because of the
-                        // zero-board check above.
-                        getParameter<byte>("Enter the index of the board (0" + ((u8_Nbrofboard > 1) ? (" to " + (u8_Nbrofboard - 1)) : "") + ")\n", ref u8_BoardIndex, 0, (byte)(u8_Nbrofboard - 1));
-                        i32_RetVal = PCI3009.i_OpenBoardViaIndex(u8_BoardIndex);
-                        if (i32_RetVal != 0)
-                        {
-                            throw new Exception("i_OpenBoardViaIndex error " + i32_RetVal.ToString());
-                        }
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        string identifier = Console.ReadLine();
-                        i32_RetVal = PCI3009.i_OpenBoardViaIdentifer(identifier);
-                        if (i32_RetVal != 0)
-                        {
-                            throw new Exception("i_OpenBoardViaIdentifer error " + i32_RetVal.ToString());
-                        }
-                    }
-                    // The device driver version can only be read once a board is open. It reuses
-                    // u32_DLLVersion and the same hi-lo format.
-                    i32_RetVal = PCI3009.i_GetDeviceDriverVersion(ref u32_DLLVersion);
+                }
+                byte openType = 0;
+                getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref openType, 0, 1);
+                if (openType == 0)
+                {
+                    byte u8_BoardIndex = 0;
+                    // The upper bound is u8_Nbrofboard - 1, which is at least 0 because of the
+                    // zero-board check above.
+                    getParameter<byte>("Enter the index of the board (0" + ((u8_Nbrofboard > 1) ? (" to " + (u8_Nbrofboard - 1)) : "") + ")\n", ref u8_BoardIndex, 0, (byte)(u8_Nbrofboard - 1));
+                    i32_RetVal = PCI3009.i_OpenBoardViaIndex(u8_BoardIndex);
                     if (i32_RetVal != 0)
                     {
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i32_RetVal.ToString());
+                        throw new Exception("i_OpenBoardViaIndex error " + i32_RetVal.ToString());
                     }
-                    Console.WriteLine("\nDevice driver version: \t" + ((u32_DLLVersion >> 16) & 0xFFFF).ToString("X4") + "-" + (u32_DLLVersion & 0xFFFF).ToString("X4"));
                 }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    string identifier = Console.ReadLine();
+                    i32_RetVal = PCI3009.i_OpenBoardViaIdentifer(identifier);
+                    if (i32_RetVal != 0)
+                    {
+                        throw new Exception("i_OpenBoardViaIdentifer error " + i32_RetVal.ToString());
+                    }
+                }
+                // The device driver version can only be read once a board is open. It reuses
+                // u32_DLLVersion and the same hi-lo format.
+                i32_RetVal = PCI3009.i_GetDeviceDriverVersion(ref u32_DLLVersion);
+                if (i32_RetVal != 0)
+                {
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i32_RetVal.ToString());
+                }
+                Console.WriteLine("\nDevice driver version: \t" + ((u32_DLLVersion >> 16) & 0xFFFF).ToString("X4") + "-" + (u32_DLLVersion & 0xFFFF).ToString("X4"));
             }
             catch (Exception e)
             {

@@ -36,6 +36,8 @@ namespace Read1SSI
             // console open so the message can be read.
             if (!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 System.Console.ReadKey();
                 return;
             }
@@ -43,37 +45,37 @@ namespace Read1SSI
             if (ret == 0)
             {
                 // The bounds in these prompts match the ranges the loops enforce. Values outside a
-                // range are asked for again. Non-numeric input makes Convert throw.
+                // range, and text that is not a number, are asked for again.
                 System.Console.Write("\n\nSet the SSI profile length (1 to 32): ");
                 do
                 {
                     str = System.Console.ReadLine();
-                    profileLength = System.Convert.ToByte(str);
+                    try { profileLength = System.Convert.ToByte(str); } catch (Exception) { profileLength = byte.MaxValue; }
                 } while ((profileLength < 1) || (profileLength > 32));
                 System.Console.Write("\n\nSet the SSI position data length (1 to 31): ");
                 do
                 {
                     str = System.Console.ReadLine();
-                    positionLength = System.Convert.ToByte(str);
+                    try { positionLength = System.Convert.ToByte(str); } catch (Exception) { positionLength = byte.MaxValue; }
                 } while ((positionLength < 1) || (positionLength > 31));
                 System.Console.Write("\n\nSet the SSI turn counter data length (0 to 31): ");
                 do
                 {
                     str = System.Console.ReadLine();
-                    numberOfTurns = System.Convert.ToByte(str);
+                    try { numberOfTurns = System.Convert.ToByte(str); } catch (Exception) { numberOfTurns = byte.MaxValue; }
                 } while (numberOfTurns > 31);
                 System.Console.Write("\n\nSet the SSI output clock (252Hz to 5MHz): ");
                 do
                 {
                     str = System.Console.ReadLine();
                     // Converted as Int32, so 5000000 fits. A byte would not hold it.
-                    outputClock = System.Convert.ToInt32(str);
+                    try { outputClock = System.Convert.ToInt32(str); } catch (Exception) { outputClock = 0; }
                 } while ((outputClock < 252) || (outputClock > 5000000));
                 System.Console.Write("\n\nSet the SSI counting mode (0: Binary / 1: Gray): ");
                 do
                 {
                     str = System.Console.ReadLine();
-                    m_BGC = System.Convert.ToByte(str);
+                    try { m_BGC = System.Convert.ToByte(str); } catch (Exception) { m_BGC = byte.MaxValue; }
                 } while ((m_BGC < 0) || (m_BGC > 1));
 
                 // ret keeps the init result. A non-zero code is printed by the switch and then
@@ -118,17 +120,18 @@ namespace Read1SSI
                 do
                 {
                     str = System.Console.ReadLine();
-                    ssi = System.Convert.ToByte(str);
+                    try { ssi = System.Convert.ToByte(str); } catch (Exception) { ssi = byte.MaxValue; }
                 } while ((ssi < 0) || (ssi > 2));
             }
 
             // A key press sets reading_done only after the check. The current pass still performs
-            // one more read before the loop ends. The key is not consumed here; it stays buffered
-            // for the final ReadKey.
+            // one more read before the loop ends. The key is read here, so the final ReadKey waits
+            // for a new one.
             while ((ret == 0) && (reading_done == 0))
             {
                 if (System.Console.KeyAvailable)
                 {
+                    System.Console.ReadKey(true);
                     reading_done = 1;
                 }
                 if (ret == 0)

@@ -19,19 +19,25 @@ namespace Utils
         /// <param name="high">High bound</param>
         public static void getParameter<T>(string displayString, ref T parameter, T low, T high) where T : IComparable
         {
+            bool parsed;
             do
             {
                 System.Console.Write(displayString);
                 string input = System.Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (input == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // For byte, a number such as 300 overflows and is ignored like any other
                     // conversion failure.
                     parameter = (T)Convert.ChangeType(input, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception) { }
 
-            } while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            } while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
         }
 
         public static byte getChannelCount()
@@ -171,7 +177,8 @@ namespace Utils
                 uint revision = 0;                             // Revision of the card
                 int index;
                 
-                // Each pass queries board b, prints its data, and then asks which board to open.
+                // Each pass queries board b and prints its data. Then the user is asked once which
+                // board to open.
                 for (index = 0; index < n_board; index++)
                 {
                     b = (byte)index;
@@ -203,45 +210,45 @@ namespace Utils
                         + getModule(moduleConfiguration) + " version : "
                         + (Convert.ToChar((moduleConfiguration >> 8) & 0xff) + "" + Convert.ToChar(moduleConfiguration & 0xff)));
                     System.Console.WriteLine("Revision :\t\t" + getRevision(revision));
-                    byte method = 0;
-                    getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref method, 0, 1);
+                }
+                byte method = 0;
+                getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref method, 0, 1);
 
-                    if (method == 0)
-                    { //Open Index
-                        byte index_board = 0;
-                        // The upper bound is n_board - 1, so only existing indexes are accepted.
-                        // With one board the prompt shows just "(0".
-                        getParameter<byte>("Enter the index of the board (0" + (n_board > 1 ? " to " + (n_board - 1) : "") + ")\n", ref index_board, 0, (byte)(n_board - 1));
-                        // Enable the board
-                        ret = PCI3009.i_OpenBoardViaIndex(index_board);
-                        if (ret != 0)
-                        {
-                            throw new Exception("i_OpenBoardViaIndex error " + ret);
-                        }
-                    }
-                    else
-                    {
-                        System.Console.WriteLine("Enter the identifier of the board:\n");
-                        string identifier_board = System.Console.ReadLine();
-                        // Enable the board
-                        ret = PCI3009.i_OpenBoardViaIdentifer(identifier_board);
-                        if (ret != 0)
-                        {
-                            throw new Exception("i_OpenBoardViaIdentifer error " + ret);
-                        }
-                    }
-
-                    // dll_version is reused here to hold the device driver version. This call is
-                    // made only after a board has been opened.
-                    ret = PCI3009.i_GetDeviceDriverVersion(ref dll_version);
-
+                if (method == 0)
+                { //Open Index
+                    byte index_board = 0;
+                    // The upper bound is n_board - 1, so only existing indexes are accepted.
+                    // With one board the prompt shows just "(0".
+                    getParameter<byte>("Enter the index of the board (0" + (n_board > 1 ? " to " + (n_board - 1) : "") + ")\n", ref index_board, 0, (byte)(n_board - 1));
+                    // Enable the board
+                    ret = PCI3009.i_OpenBoardViaIndex(index_board);
                     if (ret != 0)
                     {
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + ret);
+                        throw new Exception("i_OpenBoardViaIndex error " + ret);
                     }
-
-                    System.Console.WriteLine("\nDevice driver version: \t" + ((dll_version >> 16) & 0xFFFF).ToString("X4") + "-" + (dll_version & 0xFFFF).ToString("X4"));
                 }
+                else
+                {
+                    System.Console.WriteLine("Enter the identifier of the board:\n");
+                    string identifier_board = System.Console.ReadLine();
+                    // Enable the board
+                    ret = PCI3009.i_OpenBoardViaIdentifer(identifier_board);
+                    if (ret != 0)
+                    {
+                        throw new Exception("i_OpenBoardViaIdentifer error " + ret);
+                    }
+                }
+
+                // dll_version is reused here to hold the device driver version. This call is
+                // made only after a board has been opened.
+                ret = PCI3009.i_GetDeviceDriverVersion(ref dll_version);
+
+                if (ret != 0)
+                {
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + ret);
+                }
+
+                System.Console.WriteLine("\nDevice driver version: \t" + ((dll_version >> 16) & 0xFFFF).ToString("X4") + "-" + (dll_version & 0xFFFF).ToString("X4"));
             }
             catch (Exception e)
             {

@@ -67,10 +67,12 @@ namespace Chrono
                 Int64 timingInterval = 0;
                 Int64 realTimingInterval = 0;
 
-                // If opening fails, this returns before i_CloseBoard, so close is only reached
-                // once openBoard has succeeded.
+                // If opening fails, this returns before the i_CloseBoard below, so that close is
+                // only reached once openBoard has succeeded.
                 if (Utils.Utils.openBoard(PCI3009) == false)
                 {
+                    // A step of openBoard after the open may have failed, so the board is closed.
+                    PCI3009.i_CloseBoard();
                     Console.ReadKey();
                     return;
                 }

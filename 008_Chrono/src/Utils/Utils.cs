@@ -8,27 +8,32 @@ namespace Utils
     {
         /// <summary>
         /// Prompts until the value lies in [low, high], both ends inclusive. If text does not
-        /// convert, including an out-of-range byte such as "300", the exception is swallowed and
-        /// parameter keeps its previous value. So the loop ends at once if that earlier value is
-        /// already in range.
+        /// convert, including an out-of-range byte such as "300", the exception is swallowed,
+        /// parameter keeps its previous value and the prompt is shown again.
         /// </summary>
         public static void getParameter<T>(String displayString, ref T parameter, T low, T high) where T : IComparable
         {
 
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 String stdin = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (stdin == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Try convert the string value in the type of the parameter
                     parameter = (T)Convert.ChangeType(stdin, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception)
                 {
                     // Ignore exception
                 }
-            } while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            } while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
         }
 
         public static byte getChannelCount()
@@ -189,33 +194,32 @@ namespace Utils
                     // byte 0.
                     Console.WriteLine("Module configuration:\t" + getModule(conf) + " version : " + Convert.ToChar((byte)(conf >> 8)) + Convert.ToChar((byte)conf));
                     Console.WriteLine("Revision :\t\t" + getRevision(revision));
-
-                    byte boardAccess = 0;
-                    Utils.getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref boardAccess, 0, 1);
-                    if (boardAccess == 0)
-                    {
-                        byte index = 0;
-                        // The upper bound is count - 1. For example, with count 3 the prompt shows
-                        // "0 to 2". With a single board, " to " is left out.
-                        Utils.getParameter<byte>("Enter the index of the board (0" + ((count > 1) ? " to " + (count - 1) : "") + ")\n", ref index, 0, (byte)(count - 1));
-                        status = PCI3009.i_OpenBoardViaIndex(index);
-                        if (status != 0)
-                            throw new Exception("i_OpenBoardViaIndex error " + status);
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        String stdin = Console.ReadLine();
-                        status = PCI3009.i_OpenBoardViaIdentifer(stdin);
-                        if (status != 0)
-                            throw new Exception("i_OpenBoardViaIdentifer error " + status);
-                    }
-
-                    status = PCI3009.i_GetDeviceDriverVersion(ref dwVersion);
-                    if (status != 0)
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + status);
-                    Console.WriteLine("\nDevice driver version: \t" + ((dwVersion >> 16) & 0xFFFF).ToString("X4") + "-" + (dwVersion & 0xFFFF).ToString("X4"));
                 }
+                byte boardAccess = 0;
+                Utils.getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref boardAccess, 0, 1);
+                if (boardAccess == 0)
+                {
+                    byte index = 0;
+                    // The upper bound is count - 1. For example, with count 3 the prompt shows
+                    // "0 to 2". With a single board, " to " is left out.
+                    Utils.getParameter<byte>("Enter the index of the board (0" + ((count > 1) ? " to " + (count - 1) : "") + ")\n", ref index, 0, (byte)(count - 1));
+                    status = PCI3009.i_OpenBoardViaIndex(index);
+                    if (status != 0)
+                        throw new Exception("i_OpenBoardViaIndex error " + status);
+                }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    String stdin = Console.ReadLine();
+                    status = PCI3009.i_OpenBoardViaIdentifer(stdin);
+                    if (status != 0)
+                        throw new Exception("i_OpenBoardViaIdentifer error " + status);
+                }
+
+                status = PCI3009.i_GetDeviceDriverVersion(ref dwVersion);
+                if (status != 0)
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + status);
+                Console.WriteLine("\nDevice driver version: \t" + ((dwVersion >> 16) & 0xFFFF).ToString("X4") + "-" + (dwVersion & 0xFFFF).ToString("X4"));
             }
             catch (Exception e)
             {

@@ -42,6 +42,8 @@ namespace ReadCounter
             // was never opened.
             if (!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -100,8 +102,7 @@ namespace ReadCounter
                 Console.Write("\nGet latch register number (0 or 1):");
                 
                 // Convert.ToByte throws on text that is not a number in 0 to 255. The exception is
-                // swallowed, so a failed conversion leaves latchRegister unchanged. The loop then
-                // repeats only if the value held is 2 or more.
+                // swallowed and latchRegister is put out of range, so the loop asks again.
                 do
                 {
                     string choice = Console.ReadLine();
@@ -111,6 +112,7 @@ namespace ReadCounter
                     }
                     catch (Exception ex)
                     {
+                        latchRegister = byte.MaxValue;
                     }
                 } while (!((latchRegister >= 0) && (latchRegister < 2)));
                 
@@ -122,12 +124,13 @@ namespace ReadCounter
             if (error == 0)
             {
                 // The loop ends on the first nonzero result from either call, or after a key
-                // press. The key is checked before latching, so one more reading is taken and
-                // printed after the key is seen.
+                // press. The key is checked (and read) before latching, so one more reading is
+                // taken and printed after the key is seen.
                 while (error == 0 && stopSample == 0)
                 {
                     if (Console.KeyAvailable == true)
                     {
+                        Console.ReadKey(true);
                         stopSample = 1;
                     }
 

@@ -9,23 +9,29 @@ namespace Utils
     {
         /// <summary>
         /// Prompts until the converted value lies in [low, high], both ends included. A failed
-        /// conversion keeps the previous value, so the range test then checks that value. T must be
-        /// IComparable for CompareTo and convertible by Convert.ChangeType.
+        /// conversion keeps the previous value and prompts again. T must be IComparable for
+        /// CompareTo and convertible by Convert.ChangeType.
         /// </summary>
         public static void getParameter<T>(string displayString, ref T parameter, T low, T high) where T: IComparable
         {
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 string input = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (input == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     parameter = (T)Convert.ChangeType(input, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception ex)
                 {
                 }
-            } while (!((parameter.CompareTo(low) >= 0) && (parameter.CompareTo(high) <= 0)));
+            } while (!parsed || !((parameter.CompareTo(low) >= 0) && (parameter.CompareTo(high) <= 0)));
         }
 
 
@@ -199,39 +205,38 @@ namespace Utils
                     // two-character version after the module name.
                     System.Console.WriteLine("Module configuration:\t" + getModule(moduleConfiguration) + " version : " + Convert.ToChar((moduleConfiguration>>8)&0xFF) + Convert.ToChar((moduleConfiguration&0xFF)));
                     System.Console.WriteLine("Revision :\t\t" + getRevision(revision));
-
-                    byte indexMethod = 0;
-                    getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref indexMethod, 0, 1);
-
-                    if (indexMethod == 0)
-                    {
-                        byte openIndex = 0;
-                        // Valid indices are 0 to nbOfBoards-1. The " to n" part of the prompt is
-                        // shown only when more than one board exists.
-                        getParameter<byte>("Enter the index of the board (0" + ((nbOfBoards>1)?" to "+(nbOfBoards-1):"") + ")\n", ref openIndex, 0, (byte)(nbOfBoards-1));
-                        
-                        error = PCI3009.i_OpenBoardViaIndex(openIndex);
-                        if (error != 0)
-                            throw new System.Exception("i_OpenBoardViaIndex error " + error);
-
-                    }
-                    else
-                    {
-                        System.Console.WriteLine("Enter the identifier of the board:\n");
-                        String openIdentifier = System.Console.ReadLine();
-                        // The identifier is passed exactly as typed, with no validation.
-                        error = PCI3009.i_OpenBoardViaIdentifer(openIdentifier);
-                        if (error != 0)
-                            throw new System.Exception("i_OpenBoardViaIdentifer error " + error);
-                    }
-
-                    // Get device driver version
-                    error = PCI3009.i_GetDeviceDriverVersion(ref dllVersion);
-                    if (error != 0)
-                        throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + error);
-
-                    System.Console.WriteLine("\nDevice driver version: \t" + ((dllVersion >> 16) & (0xFFFF)).ToString("X4") + "-" + ((dllVersion) & (0xFFFF)).ToString("X4"));
                 }
+                byte indexMethod = 0;
+                getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref indexMethod, 0, 1);
+
+                if (indexMethod == 0)
+                {
+                    byte openIndex = 0;
+                    // Valid indices are 0 to nbOfBoards-1. The " to n" part of the prompt is
+                    // shown only when more than one board exists.
+                    getParameter<byte>("Enter the index of the board (0" + ((nbOfBoards>1)?" to "+(nbOfBoards-1):"") + ")\n", ref openIndex, 0, (byte)(nbOfBoards-1));
+                    
+                    error = PCI3009.i_OpenBoardViaIndex(openIndex);
+                    if (error != 0)
+                        throw new System.Exception("i_OpenBoardViaIndex error " + error);
+
+                }
+                else
+                {
+                    System.Console.WriteLine("Enter the identifier of the board:\n");
+                    String openIdentifier = System.Console.ReadLine();
+                    // The identifier is passed exactly as typed, with no validation.
+                    error = PCI3009.i_OpenBoardViaIdentifer(openIdentifier);
+                    if (error != 0)
+                        throw new System.Exception("i_OpenBoardViaIdentifer error " + error);
+                }
+
+                // Get device driver version
+                error = PCI3009.i_GetDeviceDriverVersion(ref dllVersion);
+                if (error != 0)
+                    throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + error);
+
+                System.Console.WriteLine("\nDevice driver version: \t" + ((dllVersion >> 16) & (0xFFFF)).ToString("X4") + "-" + ((dllVersion) & (0xFFFF)).ToString("X4"));
             }
             catch (System.Exception ex)
             {

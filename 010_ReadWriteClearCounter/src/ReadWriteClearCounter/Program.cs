@@ -38,6 +38,8 @@ namespace ReadWriteClearCounter
             // get boards informations, config
             if(!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 // Waits so the operator can read the failure message before the console closes.
                 Console.ReadKey();
                 return;
@@ -156,13 +158,13 @@ namespace ReadWriteClearCounter
                     strNbrOfValue = Console.ReadLine();
                     try
                     {
-                        // After a parse failure, continue tests the previous CounterValue; that is
-                        // the value just read back, which is usually in range, so bad text ends
-                        // the loop and rewrites the old value.
+                        // After a parse failure CounterValue is put out of range, so continue
+                        // tests a value that makes the loop ask again.
                         CounterValue = Convert.ToInt64(strNbrOfValue);
                     }
                     catch (Exception)
                     {
+                        CounterValue = -1;
                         continue;
                     }
                 } while ((CounterValue < 0) || (CounterValue > 4294967295));

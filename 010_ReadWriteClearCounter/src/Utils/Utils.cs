@@ -23,27 +23,30 @@ namespace Utils
             where T : IComparable
         {
             //Asking parameter to user, checking parameters if in interval ([low, high]) and parsing parameters
+            bool parsed;
             do
             {
                 Console.Write(displayString);
 
-                // ReadLine returns null at end of input; ChangeType then throws or yields null, so
-                // a closed input stream can keep this loop asking forever.
                 string tmp = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (tmp == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Parsing uses the current culture. A value that parses but lies outside [low,
                     // high] fails the while test and the prompt is shown again.
                     parameter = (T) Convert.ChangeType(tmp, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception)
                 {
-                    // In a do-while, continue jumps to the condition, so an unparsable entry is
-                    // tested against the previous value of parameter. If that value was already in
-                    // range, the loop ends and the old value is returned silently.
+                    // In a do-while, continue jumps to the condition, where an unparsable entry
+                    // makes the prompt show again.
                     continue;
                 }
-            } while ((parameter.CompareTo(low) < 0) || (parameter.CompareTo(high) > 0));
+            } while (!parsed || (parameter.CompareTo(low) < 0) || (parameter.CompareTo(high) > 0));
         }
 
         /// <summary>

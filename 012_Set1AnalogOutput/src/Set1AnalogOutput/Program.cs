@@ -24,6 +24,8 @@ namespace Set1AnalogOutput
             //
             if (!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 // openBoard has already printed the reason. Waiting for a key keeps the console
                 // open so the message can be read.
                 Console.ReadKey();
@@ -40,13 +42,12 @@ namespace Set1AnalogOutput
                     try
                     {
                         // A byte cannot be negative, so only the upper bound of 3 limits the loop.
-                        // An unparseable entry keeps the previous value, which is 0 at first, and
-                        // so selects channel 0.
+                        // An unparseable entry is put out of range and asked for again.
                         channelToset = Convert.ToByte(userInput);
                     }
                     catch (Exception)
                     {
-                        ;
+                        channelToset = byte.MaxValue;
                     }
                 } while (channelToset < 0 || channelToset > 3);
 
@@ -59,14 +60,13 @@ namespace Set1AnalogOutput
                     userInput = Console.ReadLine();
                     try
                     {
-                        // Values above 32767 throw and keep the previous value, as does bad text.
-                        // The initial 0 is in range, so unparseable input writes 0, which is -10
-                        // V.
+                        // Values above 32767 throw, as does bad text, and are put out of range so
+                        // that they are asked for again.
                         voltageToSet = Convert.ToInt16(userInput);
                     }
                     catch (Exception)
                     {
-                        ;
+                        voltageToSet = -1;
                     }
                 } while (voltageToSet < 0 || voltageToSet > 4095);
 

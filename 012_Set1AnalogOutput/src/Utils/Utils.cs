@@ -22,24 +22,30 @@ namespace Utils
         public static void getParameter<T>(String displayString, ref T parameter, T low, T high) where T : IComparable
         {
             // Repeats until the value lies in [low, high]. Unparseable text leaves the parameter
-            // unchanged, so its starting value decides whether a bad entry ends the loop.
+            // unchanged and is asked for again.
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 String userInput = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (userInput == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Convert.ChangeType parses with the current culture. Text that does not
                     // parse, or does not fit T (for example "300" for a byte), throws and is
-                    // ignored.
+                    // asked for again.
                     parameter = (T)Convert.ChangeType(userInput, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception)
                 {
                     ;
                 }
 
-            } while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            } while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
             return;
         }
 
@@ -227,8 +233,8 @@ namespace Utils
                 byte ub_InterruptLine = 0;
                 UInt32 ul_ModuleConfiguration = 0;
                 UInt32 ul_Revision = 0;
-                // The open prompt is inside this loop, so the operator opens a board once for each
-                // listed board.
+                // The open prompt follows this loop, so the operator opens one board once all are
+                // listed.
                 for (int i = 0; i < ub_NumberOfBoards; i++)
                 {
                     ub_BoardIndex = (byte)i;
@@ -262,44 +268,43 @@ namespace Utils
                     // Bits 15 to 8 and 7 to 0 are each printed as one character.
                     Console.WriteLine("Module configuration:\t" + getModule(ul_ModuleConfiguration) + " version : " + Convert.ToChar((byte)((ul_ModuleConfiguration >> 8) & 0xFF)) + Convert.ToChar((byte)(ul_ModuleConfiguration & 0xFF)));
                     Console.WriteLine("Revision :\t\t" + getRevision(ul_Revision));
-
-                    //
-                    // Select the board
-                    //
-                    byte ub_OpenMethod = 0;
-                    Utils.getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref ub_OpenMethod, 0, 1);
-                    if (ub_OpenMethod == 0)
-                    {
-                        byte ub_BoardId = 0;
-                        // At least one board exists, so the upper bound cannot underflow. With one
-                        // board the prompt shows "(0)" and only 0 is accepted.
-                        Utils.getParameter<byte>("Enter the index of the board (0" + ((ub_NumberOfBoards > 1) ? " to " + (ub_NumberOfBoards - 1) : "") + ")\n", ref ub_BoardId, 0, (byte)(ub_NumberOfBoards - 1));
-                        i_ReturnCode = PCI3009.i_OpenBoardViaIndex(ub_BoardId);
-                        if (i_ReturnCode != 0)
-                        {
-                            throw new Exception("i_OpenBoardViaIndex error " + i_ReturnCode);
-                        }
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        String identifier = Console.ReadLine();
-                        // The text is passed exactly as typed, and is not trimmed or checked.
-                        i_ReturnCode = PCI3009.i_OpenBoardViaIdentifer(identifier);
-                        if (i_ReturnCode != 0)
-                        {
-                            throw new Exception("i_OpenBoardViaIdentifer error " + i_ReturnCode);
-                        }
-                    }
-
-                    // Reuses ul_Version, so the DLL version read earlier is overwritten here.
-                    i_ReturnCode = PCI3009.i_GetDeviceDriverVersion(ref ul_Version);
+                }
+                //
+                // Select the board
+                //
+                byte ub_OpenMethod = 0;
+                Utils.getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref ub_OpenMethod, 0, 1);
+                if (ub_OpenMethod == 0)
+                {
+                    byte ub_BoardId = 0;
+                    // At least one board exists, so the upper bound cannot underflow. With one
+                    // board the prompt shows "(0)" and only 0 is accepted.
+                    Utils.getParameter<byte>("Enter the index of the board (0" + ((ub_NumberOfBoards > 1) ? " to " + (ub_NumberOfBoards - 1) : "") + ")\n", ref ub_BoardId, 0, (byte)(ub_NumberOfBoards - 1));
+                    i_ReturnCode = PCI3009.i_OpenBoardViaIndex(ub_BoardId);
                     if (i_ReturnCode != 0)
                     {
-                        throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i_ReturnCode);
+                        throw new Exception("i_OpenBoardViaIndex error " + i_ReturnCode);
                     }
-                    Console.WriteLine("\nDevice driver version: \t" + (((ul_Version >> 16) & 0xFFFF).ToString("X4")) + "-" + ((ul_Version & 0xFFFF).ToString("X4")));
                 }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    String identifier = Console.ReadLine();
+                    // The text is passed exactly as typed, and is not trimmed or checked.
+                    i_ReturnCode = PCI3009.i_OpenBoardViaIdentifer(identifier);
+                    if (i_ReturnCode != 0)
+                    {
+                        throw new Exception("i_OpenBoardViaIdentifer error " + i_ReturnCode);
+                    }
+                }
+
+                // Reuses ul_Version, so the DLL version read earlier is overwritten here.
+                i_ReturnCode = PCI3009.i_GetDeviceDriverVersion(ref ul_Version);
+                if (i_ReturnCode != 0)
+                {
+                    throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i_ReturnCode);
+                }
+                Console.WriteLine("\nDevice driver version: \t" + (((ul_Version >> 16) & 0xFFFF).ToString("X4")) + "-" + ((ul_Version & 0xFFFF).ToString("X4")));
             }
             catch (Exception ex)
             {

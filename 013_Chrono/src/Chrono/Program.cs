@@ -82,6 +82,8 @@ namespace Chrono
                 // visible before the process ends.
                 if(Utils.Utils.openBoard(PCI3009) == false)
                 {
+                    // A step of openBoard after the open may have failed, so the board is closed.
+                    PCI3009.i_CloseBoard();
                     Console.ReadKey();
                     return;
                 }

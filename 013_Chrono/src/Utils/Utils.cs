@@ -10,24 +10,28 @@ namespace Utils
 
         /// <summary>
         /// Re-prompts until the parsed value lies within [low, high] inclusive. Text that fails to
-        /// convert is ignored and leaves parameter unchanged, so the loop only ends if that
-        /// previous value is already in range; callers start it below low (e.g. 0 with low 1) or
-        /// rely on retyping.
+        /// convert leaves parameter unchanged and is asked for again.
         /// </summary>
         public static void getParameter<T>(String displayString, ref T parameter, T low, T high) where T: IComparable
         {
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 string parameterStr = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (parameterStr == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
 
                 try
                 {
                     parameter = (T)Convert.ChangeType(parameterStr, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception) { }
             }
-            while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
         }
 
         public static byte getChannelCount()
@@ -228,46 +232,45 @@ namespace Utils
                     Console.WriteLine("Interrupt line:\t\t" + interruptLine);
                     Console.WriteLine("Module configuration:\t" + getModule(moduleConfig) + " version : " + System.Convert.ToChar((moduleConfig >> 8) & 0xff) + System.Convert.ToChar(moduleConfig & 0xff));
                     Console.WriteLine("Revision :\t\t" + getRevision(revision));
-
-                    /*Open via Index or Identifier*/
-                    byte openMode = 0;
-                    getParameter("Do you want to open board via Index (0) or via Identifier (1)?\n", ref openMode, (byte)0, (byte)1);
-                    if (openMode == 0)
-                    {
-                        byte index = 0;
-                        // The range text shows "0" alone for one board and "0 to n-1" otherwise;
-                        // e.g. 3 boards gives "0 to 2".
-                        getParameter("Enter the index of the board (0" +(nbBoard > 1? " to " + (nbBoard - 1) : "")+ ")\n", ref index, (byte)0, (byte)(nbBoard - 1));
-
-                        /*récupérer l'index de la carte à ouvrir*/
-                        ret = PCI3009.i_OpenBoardViaIndex(index);
-
-                        if (ret != 0)
-                        {
-                            throw new System.Exception("i_OpenBoardViaIndex error " + ret);
-                        }
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        string boardIdentifier = Console.ReadLine();
-
-                        ret = PCI3009.i_OpenBoardViaIdentifer(boardIdentifier);
-
-                        if (ret != 0)
-                        {
-                            throw new System.Exception("i_OpenBoardViaIdentifer error " + ret);
-                        }
-                    }
-
-                    /*Lecture de la version du driver*/
-                    ret = PCI3009.i_GetDeviceDriverVersion(ref version);
-                    if(ret != 0)
-                    {
-                        throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + ret);
-                    }
-                    Console.WriteLine("\nDevice driver version: \t"+((version >> 16) & 0xffff).ToString("X4") + "-" + (version & 0xffff).ToString("X4"));
                 }
+                /*Open via Index or Identifier*/
+                byte openMode = 0;
+                getParameter("Do you want to open board via Index (0) or via Identifier (1)?\n", ref openMode, (byte)0, (byte)1);
+                if (openMode == 0)
+                {
+                    byte index = 0;
+                    // The range text shows "0" alone for one board and "0 to n-1" otherwise;
+                    // e.g. 3 boards gives "0 to 2".
+                    getParameter("Enter the index of the board (0" +(nbBoard > 1? " to " + (nbBoard - 1) : "")+ ")\n", ref index, (byte)0, (byte)(nbBoard - 1));
+
+                    /*récupérer l'index de la carte à ouvrir*/
+                    ret = PCI3009.i_OpenBoardViaIndex(index);
+
+                    if (ret != 0)
+                    {
+                        throw new System.Exception("i_OpenBoardViaIndex error " + ret);
+                    }
+                }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    string boardIdentifier = Console.ReadLine();
+
+                    ret = PCI3009.i_OpenBoardViaIdentifer(boardIdentifier);
+
+                    if (ret != 0)
+                    {
+                        throw new System.Exception("i_OpenBoardViaIdentifer error " + ret);
+                    }
+                }
+
+                /*Lecture de la version du driver*/
+                ret = PCI3009.i_GetDeviceDriverVersion(ref version);
+                if(ret != 0)
+                {
+                    throw new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + ret);
+                }
+                Console.WriteLine("\nDevice driver version: \t"+((version >> 16) & 0xffff).ToString("X4") + "-" + (version & 0xffff).ToString("X4"));
             }
             catch (System.Exception ex)
             {

@@ -24,12 +24,13 @@ namespace SetMoreAnalogOutputs
             cl_PCI3009 PCI3009 = new cl_PCI3009();
             Console.Write("\nSet more voltage analog output.");
             Console.Write("\nPress any key to start\n");
-            // A failed open ends the program without closing the card.
             Console.ReadKey();
 
             /*Open board*/
             if (!Utils.Utils.openBoard(PCI3009))
             {
+                // A step of openBoard after the open may have failed, so the board is closed.
+                PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -52,14 +53,14 @@ namespace SetMoreAnalogOutputs
                         try
                         {
                             // Convert.ToInt16 throws on empty, non-numeric or overflowing input.
-                            // Each entry starts at 0, which is already in range, so a bad entry
-                            // ends the loop with 0 (-10 V) instead of asking again. Negative input
-                            // or values above 4095 are asked for again.
+                            // A bad entry, negative input or values above 4095 are asked for
+                            // again.
                             i_Values[uc_Channel] = Convert.ToInt16(s_Input);
                         }
                         catch (Exception)
                         {
                             // retry
+                            i_Values[uc_Channel] = -1;
                         }
                     } while (i_Values[uc_Channel] < 0 || i_Values[uc_Channel] > 4095);
 

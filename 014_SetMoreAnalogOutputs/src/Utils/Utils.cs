@@ -12,28 +12,33 @@ namespace Utils
     {
         /// <summary>
         /// Prompts until the value lies in [low, high] inclusive. Input that fails to convert keeps
-        /// the previous value of parameter, so if the caller's starting value is already in range,
-        /// a bad entry ends the loop with that value instead of asking again.
+        /// the previous value of parameter and is asked for again.
         /// </summary>
         public static void getParameter<T>(string displayString, ref T parameter, T low, T high) where T : IComparable
         {
+            bool parsed;
             do
             {
                 Console.Write(displayString);
                 string userInput = Console.ReadLine();
+                // At the end of the input nothing more can be asked.
+                if (userInput == null)
+                    throw new System.IO.EndOfStreamException();
+                parsed = false;
                 try
                 {
                     // Convert.ChangeType throws on empty, non-numeric or overflowing text (for
-                    // example 300 for a byte); the exception is swallowed and the range test
-                    // decides whether to ask again.
+                    // example 300 for a byte); the exception is swallowed and the prompt is
+                    // shown again.
                     parameter = (T)Convert.ChangeType(userInput, typeof(T));
+                    parsed = true;
                 }
                 catch (Exception)
                 {
                     // ignore, let user retry
                 }
             }
-            while (parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
+            while (!parsed || parameter.CompareTo(low) < 0 || parameter.CompareTo(high) > 0);
         }
 
         public static byte getChannelCount()
@@ -176,8 +181,8 @@ namespace Utils
                 UInt32 ul_ModuleConfiguration = 0x00,
                        ul_Revision = 0x00;
 
-                // The open prompt and the driver version query sit inside this loop, so they run
-                // once for every card listed.
+                // The open prompt and the driver version query follow this loop, so they run once
+                // after every card is listed.
                 for (int i = 0; i < uc_NbrOfBoards; i++)
                 {
                     uc_BoardIndex = (Byte)i;
@@ -198,35 +203,34 @@ namespace Utils
                     Console.WriteLine("Interrupt line:\t\t" + uc_InterruptLine);
                     Console.WriteLine("Module configuration:\t" + getModule(ul_ModuleConfiguration) + " version : " + Convert.ToChar((ul_ModuleConfiguration >> 8) & 0xFF) + Convert.ToChar(ul_ModuleConfiguration & 0xFF));
                     Console.WriteLine("Revision :\t\t" + getRevision(ul_Revision));
-
-                    Byte uc_Type = 0;
-                    getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref uc_Type, 0, 1);
-                    if (uc_Type == (Byte)ENUMS.BOARD_IDENTIFICATION_METHOD.BOARD_IDENTIFICATION_METHOD_INDEX)
-                    {
-                        Byte uc_Index = 0;
-                        // The upper bound is the last valid index, for example 0 to 2 with three
-                        // cards.
-                        getParameter<byte>("Enter the index of the board (0" + (uc_NbrOfBoards > 1 ? (" to " + (uc_NbrOfBoards - 1)) : "") + ")\n", ref uc_Index, 0, (byte)(uc_NbrOfBoards - 1));
-                        i_Error = PCI3009.i_OpenBoardViaIndex(uc_Index);
-                        if (i_Error != (int)ENUMS.ERROR_CODES.ERROR_CODE_NO_ERROR)
-                            throw (new System.Exception("i_OpenBoardViaIndex error " + i_Error));
-                    }
-                    else
-                    {
-                        Console.WriteLine("Enter the identifier of the board:\n");
-                        // The identifier is passed as typed, with no checking.
-                        string userInput = Console.ReadLine();
-                        i_Error = PCI3009.i_OpenBoardViaIdentifer(userInput);
-                        if (i_Error != (int)ENUMS.ERROR_CODES.ERROR_CODE_NO_ERROR)
-                            throw (new System.Exception("i_OpenBoardViaIdentifer error " + i_Error));
-                    }
-
-                    i_Error = PCI3009.i_GetDeviceDriverVersion(ref ul_Version);
-                    if (i_Error != (int)ENUMS.ERROR_CODES.ERROR_CODE_NO_ERROR)
-                        throw (new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + i_Error));
-                    // Reuses ul_Version, overwriting the DLL version printed earlier.
-                    Console.WriteLine("\nDevice driver version: \t" + ((ul_Version >> 16) & 0xFFFF).ToString("X4") + "-" + (ul_Version & 0xFFFF).ToString("X4"));
                 }
+                Byte uc_Type = 0;
+                getParameter<byte>("Do you want to open board via Index (0) or via Identifier (1)?\n", ref uc_Type, 0, 1);
+                if (uc_Type == (Byte)ENUMS.BOARD_IDENTIFICATION_METHOD.BOARD_IDENTIFICATION_METHOD_INDEX)
+                {
+                    Byte uc_Index = 0;
+                    // The upper bound is the last valid index, for example 0 to 2 with three
+                    // cards.
+                    getParameter<byte>("Enter the index of the board (0" + (uc_NbrOfBoards > 1 ? (" to " + (uc_NbrOfBoards - 1)) : "") + ")\n", ref uc_Index, 0, (byte)(uc_NbrOfBoards - 1));
+                    i_Error = PCI3009.i_OpenBoardViaIndex(uc_Index);
+                    if (i_Error != (int)ENUMS.ERROR_CODES.ERROR_CODE_NO_ERROR)
+                        throw (new System.Exception("i_OpenBoardViaIndex error " + i_Error));
+                }
+                else
+                {
+                    Console.WriteLine("Enter the identifier of the board:\n");
+                    // The identifier is passed as typed, with no checking.
+                    string userInput = Console.ReadLine();
+                    i_Error = PCI3009.i_OpenBoardViaIdentifer(userInput);
+                    if (i_Error != (int)ENUMS.ERROR_CODES.ERROR_CODE_NO_ERROR)
+                        throw (new System.Exception("i_OpenBoardViaIdentifer error " + i_Error));
+                }
+
+                i_Error = PCI3009.i_GetDeviceDriverVersion(ref ul_Version);
+                if (i_Error != (int)ENUMS.ERROR_CODES.ERROR_CODE_NO_ERROR)
+                    throw (new System.Exception("i_PCI3009_GetDeviceDriverVersion error " + i_Error));
+                // Reuses ul_Version, overwriting the DLL version printed earlier.
+                Console.WriteLine("\nDevice driver version: \t" + ((ul_Version >> 16) & 0xFFFF).ToString("X4") + "-" + (ul_Version & 0xFFFF).ToString("X4"));
             }
             catch (System.Exception ex)
             {
