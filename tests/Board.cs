@@ -97,8 +97,9 @@ namespace PCI3009.Tests
         /// <summary>
         /// Runs the program in tmux, so that its key checks see keys, and answers it as a user
         /// does: steps are pairs of a text the program prints and the entry typed once that text
-        /// shows after the one before (the lines of an entry are typed one after another); board
-        /// 0 is opened by index first, or after the first step where that step presses a key.
+        /// shows after the one before (the lines of an entry are typed one after another); once
+        /// board 1 is listed, board 0 is opened by index, first or after the first step where that
+        /// step presses a key.
         /// Once the regular expression running matches the screen, a key is pressed every half
         /// second until the program ends. Returns the terminal's screen and history.
         /// </summary>
@@ -111,9 +112,11 @@ namespace PCI3009.Tests
             {
                 DateTime deadline = DateTime.Now + Timeout;
                 int at = 0, key = steps.Length > 1 && steps[1] == AnyKey ? 2 : 0;
-                steps = steps.Take(key).Concat(new[] { "Identifier (1)?", "0", "index of the board", "0" }).Concat(steps.Skip(key)).ToArray();
+                steps = steps.Select((step, k) => k % 2 == 0 ? Regex.Escape(step) : step).ToArray();
+                steps = steps.Take(key).Concat(new[] { @"PCI3009-1[\s\S]*Identifier \(1\)\?", "0", "index of the board", "0" })
+                    .Concat(steps.Skip(key)).ToArray();
                 for (int k = 0; k < steps.Length; k += 2)
-                    at = Type(steps[k + 1], WaitFor(Regex.Escape(steps[k]), at, deadline));
+                    at = Type(steps[k + 1], WaitFor(steps[k], at, deadline));
                 WaitFor(running, 0, deadline);
                 while (!Dead())
                 {
@@ -122,7 +125,7 @@ namespace PCI3009.Tests
                     Tmux("send-keys -t main -l q");
                     Thread.Sleep(500);
                 }
-                return Listed(Screen());
+                return Screen();
             }
             finally
             {
