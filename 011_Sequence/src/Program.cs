@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Collections.Generic;
 using System.Collections.Concurrent;
 
 using PCI3009_NET;
