@@ -370,9 +370,9 @@ namespace PCI3009_NET
             [FieldOffset(0), MarshalAs(UnmanagedType.U4)]
             public UInt32 dw_ChannelIncrementValue;
             [FieldOffset(4), MarshalAs(UnmanagedType.U2)]
-            public UInt16 w_Reserverd0;
+            public UInt16 w_Reserved0;
             [FieldOffset(6), MarshalAs(UnmanagedType.U2)]
-            public UInt16 w_Reserverd1;
+            public UInt16 w_Reserved1;
             [FieldOffset(8), MarshalAs(UnmanagedType.R8)]
             public double d_ChannelValue;
 
@@ -1263,11 +1263,11 @@ namespace PCI3009_NET
         /// </summary>
         public int i_Read1SSIValue(byte b_SelectedSSI, ref Int64 pdw_Position, ref Int64 pdw_TurnCpt)
         {
-            UInt32 toutv_Position = 0;
+            UInt32 tmpv_Position = 0;
             UInt32 tmpv_TurnCpt = 0;
             int status = 0;
-            status = i_PCI3009_Read1SSIValue(dw_BoardHandle, b_SelectedSSI,out toutv_Position,out tmpv_TurnCpt);
-            pdw_Position = toutv_Position;
+            status = i_PCI3009_Read1SSIValue(dw_BoardHandle, b_SelectedSSI,out tmpv_Position,out tmpv_TurnCpt);
+            pdw_Position = tmpv_Position;
             pdw_TurnCpt = tmpv_TurnCpt;
 
             return status;
@@ -1277,16 +1277,16 @@ namespace PCI3009_NET
         {
             // The driver fills exactly three positions and three turn counts. Both caller arrays
             // need at least three elements, and they are filled whatever the status.
-            UInt32[] topdw_Position = new UInt32[3];
+            UInt32[] tmppdw_Position = new UInt32[3];
             UInt32[] tmppdw_TurnCpt = new UInt32[3];
 
             int status = 0;
-            status = i_PCI3009_ReadAllSSIValue(dw_BoardHandle, topdw_Position, tmppdw_TurnCpt);
+            status = i_PCI3009_ReadAllSSIValue(dw_BoardHandle, tmppdw_Position, tmppdw_TurnCpt);
 
             int c = 0;
             for (; c < 3; c++)
             {
-                pdw_Position[c] = topdw_Position[c];
+                pdw_Position[c] = tmppdw_Position[c];
                 pdw_TurnCpt[c] = tmppdw_TurnCpt[c];
             }
             return status;
@@ -1302,15 +1302,15 @@ namespace PCI3009_NET
             // The temporary has the same size that is passed to the driver. pdw_ValueArray must be
             // at least b_ValueArraySize long, and a size of 0 copies nothing. Values are copied
             // whatever the status.
-            UInt32[] topdw_ValueArray = new UInt32[b_ValueArraySize];
+            UInt32[] tmppdw_ValueArray = new UInt32[b_ValueArraySize];
             int status = 0;
             int c = 0;
 
-            status = i_PCI3009_GetSSIRawDataValue(dw_BoardHandle, b_SelectedSSI, topdw_ValueArray, 
+            status = i_PCI3009_GetSSIRawDataValue(dw_BoardHandle, b_SelectedSSI, tmppdw_ValueArray, 
                         b_ValueArraySize);
             for (c = 0; c < b_ValueArraySize; c++)
             {
-                pdw_ValueArray[c] = topdw_ValueArray[c];
+                pdw_ValueArray[c] = tmppdw_ValueArray[c];
             }
 
             return status;
@@ -1318,11 +1318,11 @@ namespace PCI3009_NET
 
         public int i_GetSSIValue(byte b_SelectedSSI, ref Int64 pdw_Position, ref Int64 pdw_TurnCpt)
         {
-            UInt32 toutv_Position = 0;
+            UInt32 tmpv_Position = 0;
             UInt32 tmpv_TurnCpt = 0;
             int status = 0;
-            status = i_PCI3009_GetSSIValue(dw_BoardHandle, b_SelectedSSI, out toutv_Position, out tmpv_TurnCpt);
-            pdw_Position = toutv_Position;
+            status = i_PCI3009_GetSSIValue(dw_BoardHandle, b_SelectedSSI, out tmpv_Position, out tmpv_TurnCpt);
+            pdw_Position = tmpv_Position;
             pdw_TurnCpt = tmpv_TurnCpt;
 
             return status;
@@ -1339,15 +1339,15 @@ namespace PCI3009_NET
         {
             // Same sizing as in i_GetSSIRawDataValue. The caller's array must hold
             // b_ValueArraySize elements, and the copy happens whatever the status.
-            UInt32[] toutpdw_ValueArray = new UInt32[b_ValueArraySize];
+            UInt32[] tmppdw_ValueArray = new UInt32[b_ValueArraySize];
             int status = 0;
             int c = 0;
 
             status = i_PCI3009_Read1SSIRawDataValue(dw_BoardHandle, b_SelectedSSI,
-                              toutpdw_ValueArray, b_ValueArraySize);
+                              tmppdw_ValueArray, b_ValueArraySize);
             for (c = 0; c < b_ValueArraySize; c++)
             {
-                pdw_ValueArray[c] = toutpdw_ValueArray[c];
+                pdw_ValueArray[c] = tmppdw_ValueArray[c];
             }
             return status;
         }
@@ -1356,15 +1356,15 @@ namespace PCI3009_NET
         {
             // Same sizing rule; the driver receives b_ValueArraySize as the length of the
             // temporary it fills.
-            UInt32[] toutpdw_ValueArray = new UInt32[b_ValueArraySize];
+            UInt32[] tmppdw_ValueArray = new UInt32[b_ValueArraySize];
             int status = 0;
             int c = 0;
 
-            status = i_PCI3009_ReadAllSSIRawDataValue(dw_BoardHandle, toutpdw_ValueArray,
+            status = i_PCI3009_ReadAllSSIRawDataValue(dw_BoardHandle, tmppdw_ValueArray,
                               b_ValueArraySize);
             for (c = 0; c < b_ValueArraySize; c++)
             {
-                pdw_ValueArray[c] = toutpdw_ValueArray[c];
+                pdw_ValueArray[c] = tmppdw_ValueArray[c];
             }
             return status;
         }
@@ -1399,10 +1399,9 @@ namespace PCI3009_NET
         public int i_InitChrono(byte b_ChronoMode, byte b_TimingUnit, Int64 dw_TimingInterval, ref Int64 pdw_RealTimingInterval)
         {
             UInt32 tmpv_TimingInterval = (UInt32)dw_TimingInterval;
-            // The incoming value is cast here, but the out argument replaces it.
             // pdw_RealTimingInterval is written only when the driver returns 0, so on failure the
             // caller keeps its own value.
-            UInt32 tmpv_RealTimingInterval =(UInt32) pdw_RealTimingInterval;
+            UInt32 tmpv_RealTimingInterval;
             int status=0;
             if ((status = i_PCI3009_InitChrono(dw_BoardHandle, b_ChronoMode, b_TimingUnit, tmpv_TimingInterval, out tmpv_RealTimingInterval)) == 0)
             {
@@ -1428,10 +1427,9 @@ namespace PCI3009_NET
 
         public int i_ReadChronoValue(Int64 dw_TimeOut, ref byte pb_ChronoStatus, ref Int64 pdw_ChronoValue)
         {
-            // The cast value is replaced by the out argument, and pdw_ChronoValue changes only on
-            // success. pb_ChronoStatus goes straight to the driver as an out argument, so it is
-            // set whatever the status.
-            UInt32 tmpv_ChronoValue = (UInt32)pdw_ChronoValue;
+            // pdw_ChronoValue changes only on success. pb_ChronoStatus goes straight to the driver
+            // as an out argument, so it is set whatever the status.
+            UInt32 tmpv_ChronoValue;
             UInt32 tmpv_TimeOut = (UInt32)dw_TimeOut;
             int status = 0;
             if ((status = i_PCI3009_ReadChronoValue(dw_BoardHandle, tmpv_TimeOut, out pb_ChronoStatus, out tmpv_ChronoValue)) == 0)
@@ -1445,10 +1443,7 @@ namespace PCI3009_NET
                                         ref Int64 pdw_MilliSecond, ref Int64 pdw_MicroSecond, ref Int64 pdw_NanoSecond)
         {
             UInt32 tmpv_ChronoValue = (UInt32)dw_ChronoValue;
-            UInt32 tmppdw_Hour = (UInt32)pdw_Hour;
-            UInt32 tmppdw_MilliSecond = (UInt32)pdw_MilliSecond;
-            UInt32 tmppdw_MicroSecond = (UInt32)pdw_MicroSecond;
-            UInt32 tmppdw_NanoSecond = (UInt32)pdw_NanoSecond;
+            UInt32 tmppdw_Hour, tmppdw_MilliSecond, tmppdw_MicroSecond, tmppdw_NanoSecond;
             int status = 0;
             // pb_Minute and pb_Second go to the driver directly and are set whatever the status.
             // The four wider values are copied back only on success.
@@ -1644,11 +1639,11 @@ namespace PCI3009_NET
         {
             // Keeps the low 16 bits of the convert time; pdw_DigitalValue changes only when the
             // status is 0.
-            ushort tmmpw_ConvertTime = (ushort)w_ConvertTime;
+            ushort tmpw_ConvertTime = (ushort)w_ConvertTime;
             UInt32 tmppdw_DigitalValue = 0;
             int status = 0;
             if ((status = i_PCI3009_AnalogInputRead1Channel(this.dw_BoardHandle, b_Channel,
-                b_ConvertTimeUnit, tmmpw_ConvertTime, b_Interrupt, out tmppdw_DigitalValue)) == 0)
+                b_ConvertTimeUnit, tmpw_ConvertTime, b_Interrupt, out tmppdw_DigitalValue)) == 0)
             {
                 pdw_DigitalValue = tmppdw_DigitalValue;
             }
@@ -1658,13 +1653,13 @@ namespace PCI3009_NET
         public int i_AnalogInputReadMoreChannels(byte b_NbrOfChannels, byte[] pb_ChannelList,
             byte b_ConvertTimeUnit, int w_ConvertTime, byte b_Interrupt, Int64[] pdw_DigitalValue)
         {
-            ushort tmmpw_ConvertTime = (ushort)w_ConvertTime;
+            ushort tmpw_ConvertTime = (ushort)w_ConvertTime;
             // Results land in a temporary and reach pdw_DigitalValue only on success.
             // pdw_DigitalValue must hold at least b_NbrOfChannels elements.
             UInt32[] tmppdw_DigitalValue = new UInt32[b_NbrOfChannels];
             int status = 0;
             if ((status = i_PCI3009_AnalogInputReadMoreChannels(this.dw_BoardHandle, b_NbrOfChannels,
-                pb_ChannelList, b_ConvertTimeUnit, tmmpw_ConvertTime, b_Interrupt, tmppdw_DigitalValue)) == 0)
+                pb_ChannelList, b_ConvertTimeUnit, tmpw_ConvertTime, b_Interrupt, tmppdw_DigitalValue)) == 0)
             {
                 for (int c = 0; c < b_NbrOfChannels; c++)
                 {
@@ -1680,12 +1675,12 @@ namespace PCI3009_NET
         {
             // Both times are cut to 16 bits and both counts to 32 bits; the channel list is passed
             // unchanged.
-            ushort tmmpw_ConvertTime = (ushort)w_ConvertTime;
-            ushort tmmpw_DelayTime = (ushort)w_DelayTime;
+            ushort tmpw_ConvertTime = (ushort)w_ConvertTime;
+            ushort tmpw_DelayTime = (ushort)w_DelayTime;
             UInt32 tmpv_NumberOfSequence = (UInt32)dw_NumberOfSequence;
             UInt32 tmpv_NumberOfSequenceForEachInterrupt = (UInt32)dw_NumberOfSequenceForEachInterrupt;
             return i_PCI3009_AnalogInputInitSequence(this.dw_BoardHandle, b_NbrOfChannels, pb_ChannelList,
-                b_ConvertTimeUnit, tmmpw_ConvertTime, b_DelayMode, b_DelayTimeUnit, tmmpw_DelayTime,
+                b_ConvertTimeUnit, tmpw_ConvertTime, b_DelayMode, b_DelayTimeUnit, tmpw_DelayTime,
                 tmpv_NumberOfSequence, b_UseDMA, tmpv_NumberOfSequenceForEachInterrupt);
         }
 
@@ -2023,9 +2018,8 @@ namespace PCI3009_NET
         public int i_ReadFrequencyMeasurement(ref byte pb_Status, ref byte pb_UDStatus,
             ref Int64 pdw_ReadValue)
         {
-            // The cast value is replaced by the out argument, and the result is copied back
-            // whatever the status.
-            UInt32 tmppdw_ReadValue = (UInt32)pdw_ReadValue;
+            // The result is copied back whatever the status.
+            UInt32 tmppdw_ReadValue;
             int status = 0;
             status = i_PCI3009_ReadFrequencyMeasurement(dw_BoardHandle, out pb_Status, out pb_UDStatus,
                 out tmppdw_ReadValue);
@@ -2050,8 +2044,7 @@ namespace PCI3009_NET
 
         public int i_ReadLatchRegisterStatus(byte b_LatchReg, ref byte pb_LatchStatus)
         {
-            int status = i_PCI3009_ReadLatchRegisterStatus(this.dw_BoardHandle, b_LatchReg, out pb_LatchStatus);
-            return status;
+            return i_PCI3009_ReadLatchRegisterStatus(this.dw_BoardHandle, b_LatchReg, out pb_LatchStatus);
         }
 
         public int i_ReadLatchRegisterValue(byte b_LatchReg, ref Int64 pdw_LatchValue)
