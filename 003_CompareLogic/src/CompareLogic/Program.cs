@@ -25,21 +25,21 @@ namespace CompareLogic
             byte channelCount = 4;
             byte channel = 0;
             int autoRefreshMask = 0;//Channel Mask for auto refresh
-            byte openFlag = 0;//To close file
+            byte stopFlag = 0;//To stop the acquisition loop
             string strValue = "";//To manage strings
             // Keeps 100 until the user enters a value.
             int convertTime = 100;//Convert time in us
             cl_PCI3009.cl_AutoRefreshDataPackage dataPackage = new cl_PCI3009.cl_AutoRefreshDataPackage();
-            cl_PCI3009 PCI30009 = new cl_PCI3009();//Create driver class 
+            cl_PCI3009 PCI3009 = new cl_PCI3009();//Create driver class 
 
             //Display program information
             Console.Write("\nCompare logic sample");
 
             //Open the board
-            if (!Utils.Utils.openBoard(PCI30009))
+            if (!Utils.Utils.openBoard(PCI3009))
             {
                 // A step of openBoard after the open may have failed, so the board is closed.
-                PCI30009.i_CloseBoard();
+                PCI3009.i_CloseBoard();
                 Console.ReadKey();
                 return;
             }
@@ -50,7 +50,7 @@ namespace CompareLogic
             {
                 // The same negative value means different things for different driver calls, so
                 // each call gets its own switch.
-                err = PCI30009.i_AnalogInputInitMode(0); //Analog input mode Single-ended
+                err = PCI3009.i_AnalogInputInitMode(cl_PCI3009.PCI3009_SINGLE); //Analog input mode Single-ended
                 switch (err)
                 {
                     case 0: { Console.Write("\ni_AnalogInputInitMode OK"); break; }
@@ -69,7 +69,7 @@ namespace CompareLogic
                 {
                     // Every channel must be set up here before compare logic can be set on it,
                     // since compare logic setup reports -3 for a channel that is not set up.
-                    err = PCI30009.i_AnalogInputInitChannel(channel, 0, 1);//Use gain 1, unipolar range
+                    err = PCI3009.i_AnalogInputInitChannel(channel, cl_PCI3009.PCI3009_1_GAIN, cl_PCI3009.PCI3009_UNIPOLAR);//Use gain 1, unipolar range
                     switch (err)
                     {
                         case 0: { Console.Write("\ni_AnalogInputInitChannel OK"); break; }
@@ -90,7 +90,7 @@ namespace CompareLogic
                 for (channel = 0; (channel < channelCount) && (err == 0); channel++)
                 {
                     // The same levels and values are used for all four channels.
-                    err = PCI30009.i_AnalogInputInitCompareLogic(channel, 3, 10, 3, 12);//Set compare level A to 3 with value 10 and compare level B to 3 with value 12
+                    err = PCI3009.i_AnalogInputInitCompareLogic(channel, 3, 10, 3, 12);//Set compare level A to 3 with value 10 and compare level B to 3 with value 12
                     switch (err)
                     {
                         case 0: { Console.Write("\ni_AnalogInputInitCompareLogic OK"); break; }
@@ -113,7 +113,7 @@ namespace CompareLogic
             {
                 // Must come after the channels are set up and before auto refresh, since reading
                 // compare states reports -5 when compare logic is not enabled.
-                err = PCI30009.i_AnalogInputEnableDisableCompareLogic(1);//Enable compare logic for all channel
+                err = PCI3009.i_AnalogInputEnableDisableCompareLogic(cl_PCI3009.PCI3009_ENABLE);//Enable compare logic for all channel
                 switch (err)
                 {
                     case 0: { Console.Write("\ni_AnalogInputEnableDisableCompareLogic OK"); break; }
@@ -148,7 +148,7 @@ namespace CompareLogic
                 autoRefreshMask = 15;//Select channel mask from 0 to 3
                 // Compare logic must already be enabled and the channels set up, or this call
                 // fails.
-                err = PCI30009.i_AnalogInputStartAutoRefresh(autoRefreshMask, 1, convertTime);//Convert mode value is 1
+                err = PCI3009.i_AnalogInputStartAutoRefresh(autoRefreshMask, cl_PCI3009.PCI3009_MICRO_SECOND, convertTime);//Convert time in us
                 switch (err)
                 {
                     case 0: { Console.Write("\ni_AnalogInputStartAutoRefresh OK"); break; }
@@ -190,7 +190,7 @@ namespace CompareLogic
                         {
                             // dataPackage is reused for every channel and overwritten by each
                             // read.
-                            err = PCI30009.i_AnalogInputGetAutoRefreshCompareLogicStates(channel, ref dataPackage);
+                            err = PCI3009.i_AnalogInputGetAutoRefreshCompareLogicStates(channel, ref dataPackage);
                             switch (err)
                             {
                                 case 0:
@@ -227,9 +227,9 @@ namespace CompareLogic
                     // A pressed key is detected here, so it ends the loop after the whole pass of
                     // four channels.
                     if ((err != 0) || (Console.KeyAvailable))
-                        openFlag = 1;
+                        stopFlag = 1;
                 }
-                while (openFlag == 0);
+                while (stopFlag == 0);
                 // The key that stopped the loop is read, so the final key wait waits for a new one.
                 if (Console.KeyAvailable)
                     Console.ReadKey(true);
@@ -242,7 +242,7 @@ namespace CompareLogic
             {
                 // Runs only if no error happened so far, so after a read error auto refresh is not
                 // stopped here.
-                err = PCI30009.i_AnalogInputStopAutoRefresh();
+                err = PCI3009.i_AnalogInputStopAutoRefresh();
                 switch (err)
                 {
                     case 0: { Console.Write("\ni_AnalogInputStopAutoRefresh OK"); break; }
@@ -256,7 +256,7 @@ namespace CompareLogic
             if (err == 0)
             {
                 // Disabled only after auto refresh has stopped.
-                err = PCI30009.i_AnalogInputEnableDisableCompareLogic(0);//Disable compare logic for all channel
+                err = PCI3009.i_AnalogInputEnableDisableCompareLogic(cl_PCI3009.PCI3009_DISABLE);//Disable compare logic for all channel
                 switch (err)
                 {
                     case 0: { Console.Write("\ni_AnalogInputEnableDisableCompareLogic OK"); break; }
@@ -270,7 +270,7 @@ namespace CompareLogic
             if (boardOpen == 1)
             {
                 //Close opened board
-                err = PCI30009.i_CloseBoard();
+                err = PCI3009.i_CloseBoard();
                 switch (err)
                 {
                     case 0: { Console.Write("\ni_CloseBoard OK"); break; }
