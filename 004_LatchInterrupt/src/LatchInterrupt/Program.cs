@@ -159,11 +159,11 @@ namespace LatchInterrupt {
 
                 // Initialise the counter area 
                 // +++++++++++++++++++++++++++
-                i_Error = PCI3009.i_InitCounter((byte)0, //Module number
-                                                (byte)15, //First counter range
-                                                (byte)96, //First counter operating mode => up/down counting, hysteresis ON
-                                                (byte)15, //Second counter range
-                                                (byte)96); //Second counter operating mode => up/down counting, hysteresis ON
+                i_Error = PCI3009.i_InitCounter(cl_PCI3009.PCI3009_32BIT_COUNTER, //Counter range
+                                                cl_PCI3009.PCI3009_SIMPLE_MODE, //First counter operating mode
+                                                cl_PCI3009.PCI3009_HYSTERESIS_ON, //First counter operating option
+                                                cl_PCI3009.PCI3009_SIMPLE_MODE, //Second counter operating mode
+                                                cl_PCI3009.PCI3009_HYSTERESIS_ON); //Second counter operating option
 
 
 
@@ -241,10 +241,10 @@ namespace LatchInterrupt {
                     try
                     {
 
-                        //Convert DataStr to ByteReg
+                        //Convert strData to ExternalStrobeAAction
                         ExternalStrobeAAction = Convert.ToByte(strData);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         // Out of range, so the level is asked for again
                         ExternalStrobeAAction = byte.MaxValue;
@@ -255,7 +255,7 @@ namespace LatchInterrupt {
 
                 // Initialise external strobe A 
                 // ++++++++++++++++++++++++++++++++
-                i_Error = PCI3009.i_InitExternalStrobe((byte)0, ExternalStrobeAAction);
+                i_Error = PCI3009.i_InitExternalStrobe(0, ExternalStrobeAAction);
 
 
 
@@ -320,10 +320,10 @@ namespace LatchInterrupt {
                     try
                     {
 
-                        //Convert DataStr to ByteReg
+                        //Convert strData to ExternalStrobeBAction
                         ExternalStrobeBAction = Convert.ToByte(strData);
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                         // Out of range, so the level is asked for again
                         ExternalStrobeBAction = byte.MaxValue;
@@ -333,7 +333,7 @@ namespace LatchInterrupt {
 
                 // Initialise external strobe B 
                 // ++++++++++++++++++++++++++++++++
-                i_Error = PCI3009.i_InitExternalStrobe((byte)1, ExternalStrobeBAction);
+                i_Error = PCI3009.i_InitExternalStrobe(1, ExternalStrobeBAction);
 
 
 

@@ -12,9 +12,9 @@ namespace ReadCounter
             Int64 counterValue = 0;
             byte latchRegister = 0;
 
-            // The same mode byte is passed to i_InitCounter as both the first and the second
-            // operating mode.
-            byte mode = 0x60;
+            // The same option byte is passed to i_InitCounter as both the first and the second
+            // operating option.
+            byte option = cl_PCI3009.PCI3009_HYSTERESIS_ON;
 
             byte stopSample = 0;
 
@@ -61,7 +61,7 @@ namespace ReadCounter
                 // The result is kept in error, and each later stage runs only while error is still
                 // 0. Any failure here skips the latch prompt and the read loop but still reaches
                 // the close.
-                error = PCI3009.i_InitCounter(0, 0x0F, mode, (byte)0x0F, (byte)mode);
+                error = PCI3009.i_InitCounter(cl_PCI3009.PCI3009_32BIT_COUNTER, cl_PCI3009.PCI3009_SIMPLE_MODE, option, cl_PCI3009.PCI3009_SIMPLE_MODE, option);
                 switch (error)
                 {
                     case 0:
@@ -110,7 +110,7 @@ namespace ReadCounter
                     {
                         latchRegister = Convert.ToByte(choice);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                         latchRegister = byte.MaxValue;
                     }

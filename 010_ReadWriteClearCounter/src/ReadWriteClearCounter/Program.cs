@@ -48,16 +48,16 @@ namespace ReadWriteClearCounter
 
             //
             // Initialise counter
-            // CntrNbr = 0  => Counter 0
-            // C_RNG = 0Fh  => Inc. Counter range upto 32-Bit
-            // OP_Mode_1 = 60h OP_Opt_1 = 0Fh => 32-Bit simple counter with hysteresis
-            // OP_Mode_2 = 60h OP_Opt_2 = 0Fh => 32-Bit simple counter with hysteresis
+            // Counter range 0   => one 32-Bit counter
+            // OP_Mode_1 = 0Fh OP_Opt_1 = 60h => simple counter with hysteresis
+            // OP_Mode_2 = 0Fh OP_Opt_2 = 60h => simple counter with hysteresis
             //
             if (error == 0)
             {
-                // The arguments are counter 0, range 15 (0Fh), and mode 96 (60h) with option 15
-                // for each of the two operating-mode pairs, as in the block comment above.
-                error = PCI3009.i_InitCounter(0, 15, 96, 15, 96);
+                // The arguments are the 32-bit range, then simple mode (0Fh) with hysteresis on
+                // (60h) for each of the two operating-mode pairs, as in the block comment above.
+                error = PCI3009.i_InitCounter(cl_PCI3009.PCI3009_32BIT_COUNTER, cl_PCI3009.PCI3009_SIMPLE_MODE,
+                    cl_PCI3009.PCI3009_HYSTERESIS_ON, cl_PCI3009.PCI3009_SIMPLE_MODE, cl_PCI3009.PCI3009_HYSTERESIS_ON);
                 switch (error)
                 {
                     case 0:
