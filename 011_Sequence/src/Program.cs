@@ -32,7 +32,7 @@ namespace Sequence
         public Program(cl_PCI3009 PCI3009)
         {
             PCI3009.e_EventHandlerDelegate += new cl_PCI3009.v_EventHandlerDelegate(v_Interrupt);
-            PCI3009.b_EventHandlerInitialised = (byte)1;
+            PCI3009.b_EventHandlerInitialised = 1;
         }
 
         /// <summary>
@@ -108,7 +108,7 @@ namespace Sequence
             string[] pc_HardwareTriggerLevel = { "Low", "High", "Low and high" };
 
             int _Tmp = 0;
-            uint _PreviousTime = 0;
+            uint _Count = 0;
             uint _LowLimit = 0;
             string _Buffer;
 
@@ -131,11 +131,11 @@ namespace Sequence
             switch (_Tmp)
             {
                 case 0:
-                    pb_ConvertTimeUnit = 1;
+                    pb_ConvertTimeUnit = cl_PCI3009.PCI3009_MICRO_SECOND;
                     _LowLimit = 10;
                     break;
                 case 1:
-                    pb_ConvertTimeUnit = 2;
+                    pb_ConvertTimeUnit = cl_PCI3009.PCI3009_MILLI_SECOND;
                     _LowLimit = 1;
                     break;
             }
@@ -170,10 +170,10 @@ namespace Sequence
                     pb_DelayMode = 0;
                     break;
                 case 1:
-                    pb_DelayMode = 1;
+                    pb_DelayMode = cl_PCI3009.PCI3009_DELAY_MODE_1;
                     break;
                 case 2:
-                    pb_DelayMode = 2;
+                    pb_DelayMode = cl_PCI3009.PCI3009_DELAY_MODE_2;
                     break;
             }
 
@@ -197,11 +197,11 @@ namespace Sequence
                 switch (_Tmp)
                 {
                     case 0:
-                        pb_DelayTimeUnit = 1;
+                        pb_DelayTimeUnit = cl_PCI3009.PCI3009_MICRO_SECOND;
                         _LowLimit = 10;
                         break;
                     case 1:
-                        pb_DelayTimeUnit = 2;
+                        pb_DelayTimeUnit = cl_PCI3009.PCI3009_MILLI_SECOND;
                         _LowLimit = 1;
                         break;
                 }
@@ -228,11 +228,11 @@ namespace Sequence
             do
             {
                 _Buffer = Console.ReadLine();
-                if (!uint.TryParse(_Buffer, out _PreviousTime))
-                    _PreviousTime = 0;
+                if (!uint.TryParse(_Buffer, out _Count))
+                    _Count = 0;
 
-            } while ((_PreviousTime <= 0) && (_PreviousTime > uint.MaxValue));
-            pdw_NumberOfSequence = _PreviousTime;
+            } while ((_Count <= 0) && (_Count > uint.MaxValue));
+            pdw_NumberOfSequence = _Count;
 
             //
             // Always use DMA mode
@@ -248,11 +248,11 @@ namespace Sequence
             do
             {
                 _Buffer = Console.ReadLine();
-                if (!uint.TryParse(_Buffer, out _PreviousTime))
-                    _PreviousTime = 0;
+                if (!uint.TryParse(_Buffer, out _Count))
+                    _Count = 0;
 
-            } while ((_PreviousTime <= 0) || (_PreviousTime > uint.MaxValue));
-            pdw_NumberOfSequenceForEachInterrupt = _PreviousTime;
+            } while ((_Count <= 0) || (_Count > uint.MaxValue));
+            pdw_NumberOfSequenceForEachInterrupt = _Count;
 
             //
             // Hardware trigger configuration
@@ -269,7 +269,7 @@ namespace Sequence
                     _Tmp = 3;
             } while ((_Tmp != 0) && (_Tmp != 1) && (_Tmp != 2));
             Console.Write(pc_HardwareTriggerAction[_Tmp]);
-            // Menu choice 2 (a series of acquisitions) is passed to the driver as 17. Choices 0
+            // Menu choice 2 (a series of acquisitions) is passed to the driver as 0x11. Choices 0
             // and 1 are passed unchanged.
             switch (_Tmp)
             {
@@ -277,10 +277,10 @@ namespace Sequence
                     pb_HardwareTriggerAction = 0;
                     break;
                 case 1:
-                    pb_HardwareTriggerAction = 1;
+                    pb_HardwareTriggerAction = cl_PCI3009.PCI3009_ONE_SHOT_TRIGGER;
                     break;
                 case 2:
-                    pb_HardwareTriggerAction = 17;
+                    pb_HardwareTriggerAction = cl_PCI3009.PCI3009_TRIGGER_START_A_SERIES;
                     break;
             }
 
@@ -304,13 +304,13 @@ namespace Sequence
                 switch (_Tmp)
                 {
                     case 0:
-                        pb_HardwareTriggerLevel = 4;
+                        pb_HardwareTriggerLevel = cl_PCI3009.PCI3009_LOW_FRONT;
                         break;
                     case 1:
-                        pb_HardwareTriggerLevel = 2;
+                        pb_HardwareTriggerLevel = cl_PCI3009.PCI3009_HIGH_FRONT;
                         break;
                     case 2:
-                        pb_HardwareTriggerLevel = 6;
+                        pb_HardwareTriggerLevel = cl_PCI3009.PCI3009_LOW_HIGH_FRONT;
                         break;
                 }
 
@@ -318,21 +318,21 @@ namespace Sequence
                 do
                 {
                     _Buffer = Console.ReadLine();
-                    if (!uint.TryParse(_Buffer, out _PreviousTime))
-                        _PreviousTime = 0;
+                    if (!uint.TryParse(_Buffer, out _Count))
+                        _Count = 0;
 
-                } while ((_PreviousTime <= 0) || (_PreviousTime > 65535));
-                pdw_HardwareTriggerCount = _PreviousTime;
+                } while ((_Count <= 0) || (_Count > 65535));
+                pdw_HardwareTriggerCount = _Count;
 
                 Console.Write("Set the number of sequences cycles to trigger (1 - 65535): ");
                 do
                 {
                     _Buffer = Console.ReadLine();
-                    if (!uint.TryParse(_Buffer, out _PreviousTime))
-                        _PreviousTime = 0;
+                    if (!uint.TryParse(_Buffer, out _Count))
+                        _Count = 0;
 
-                } while ((_PreviousTime <= 0) || (_PreviousTime > 65535));
-                pdw_HardwareTriggerCycleCount = _PreviousTime;
+                } while ((_Count <= 0) || (_Count > 65535));
+                pdw_HardwareTriggerCycleCount = _Count;
             }
         }
 
@@ -354,8 +354,8 @@ namespace Sequence
             // Max sequence can be number of analog input channel
             //
 
-            _MaxChannel = (b_SingleDiffMode == 1) ? (ushort)8 : (ushort)16;
-            _LowLimit = (ushort)0;
+            _MaxChannel = (b_SingleDiffMode == cl_PCI3009.PCI3009_DIFF) ? (ushort)8 : (ushort)16;
+            _LowLimit = 0;
             _HightLimit = (ushort)(_MaxChannel-1);
             _Tmp = 0;
 
@@ -427,10 +427,10 @@ namespace Sequence
             switch (_Tmp)
             {
                 case 0:
-                    pb_Polarity = 1;
+                    pb_Polarity = cl_PCI3009.PCI3009_UNIPOLAR;
                     break;
                 case 1:
-                    pb_Polarity = 0;
+                    pb_Polarity = cl_PCI3009.PCI3009_BIPOLAR;
                     break;
             }
 
@@ -455,16 +455,16 @@ namespace Sequence
             switch (_Tmp)
             {
                 case 0:
-                    pb_Gain = 0;
+                    pb_Gain = cl_PCI3009.PCI3009_1_GAIN;
                     break;
                 case 1:
-                    pb_Gain = 1;
+                    pb_Gain = cl_PCI3009.PCI3009_2_GAIN;
                     break;
                 case 2:
-                    pb_Gain = 2;
+                    pb_Gain = cl_PCI3009.PCI3009_5_GAIN;
                     break;
                 case 3:
-                    pb_Gain = 3;
+                    pb_Gain = cl_PCI3009.PCI3009_10_GAIN;
                     break;
             }
         }
@@ -483,7 +483,7 @@ namespace Sequence
             byte b_SequenceGain = 0;
             ushort i;
 
-            string s_ReturnCode;
+            string s_Input;
 
             byte b_ConvertTimeUnit = 0;
             ushort w_ConvertTime = 0;
@@ -565,8 +565,8 @@ namespace Sequence
                 Console.Write("\nSelect the analog input mode (0: Single / 1: Differential): ");
                 do
                 {
-                    s_ReturnCode = Console.ReadLine();
-                    if (!byte.TryParse(s_ReturnCode, out b_SingleDiff))
+                    s_Input = Console.ReadLine();
+                    if (!byte.TryParse(s_Input, out b_SingleDiff))
                         b_SingleDiff = 3;
 
                 } while ((b_SingleDiff != 0) && (b_SingleDiff != 1));
