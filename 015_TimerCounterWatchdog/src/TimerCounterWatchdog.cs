@@ -9,17 +9,17 @@ namespace TimerCounterWatchdog
     {
         public enum Functionality : int
         {
-            WATCHDOG = 0,
-            TIMER = 16400,
-            UP_COUNTER = 917504,
-            DOWN_COUNTER = 655360
+            WATCHDOG = (int)cl_PCI3009.PCI3009_WATCHDOG,
+            TIMER = (int)cl_PCI3009.PCI3009_TIMER,
+            UP_COUNTER = (int)cl_PCI3009.PCI3009_UP_COUNTER,
+            DOWN_COUNTER = (int)cl_PCI3009.PCI3009_DOWN_COUNTER
         }
 
         public enum Output : int
         {
-            SET_LOW = 4096,
-            SET_HIGH = 2048,
-            FLIP_FLOP = 10240
+            SET_LOW = (int)cl_PCI3009.PCI3009_SET_LOW,
+            SET_HIGH = (int)cl_PCI3009.PCI3009_SET_HIGH,
+            FLIP_FLOP = (int)cl_PCI3009.PCI3009_FLIP_FLOP
         }
 
         public TimerCounterWatchdog()
