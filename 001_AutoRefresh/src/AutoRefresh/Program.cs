@@ -17,9 +17,6 @@ namespace AutoRefresh
             int Code = 0;
             long Counter = 0;
 
-            cl_PCI3009.cl_AutoRefreshDataPackage _PCI3009 =
-                new cl_PCI3009.cl_AutoRefreshDataPackage();
-
             cl_PCI3009 PCI3009 = new cl_PCI3009();
 
 

@@ -144,18 +144,18 @@ namespace Utils
         public static bool openBoard(cl_PCI3009 PCI3009)
         {
             byte nbOfBoards;
-            UInt32 IP_firmwareVersion;
+            UInt32 version;
             int Code;
             try
             {
 
                 nbOfBoards = 0;
-                IP_firmwareVersion = 0;
-                Code = PCI3009.i_GetDLLVersion(ref IP_firmwareVersion);
+                version = 0;
+                Code = PCI3009.i_GetDLLVersion(ref version);
                 if (Code != 0)
                     throw new Exception("i_PCI3009_GetDLLVersion error " + Code);
                 // Shown as two 16-bit hex halves. For example, 0x00020005 prints as 0002-0005.
-                Console.WriteLine("\nDLL version: \t\t" + ((IP_firmwareVersion >> 16) & 0x0000FFFF).ToString("X4") + "-" + (IP_firmwareVersion & 0x0000FFFF).ToString("X4"));
+                Console.WriteLine("\nDLL version: \t\t" + ((version >> 16) & 0x0000FFFF).ToString("X4") + "-" + (version & 0x0000FFFF).ToString("X4"));
 
 
                 Code = PCI3009.i_GetNumberOfBoards(ref nbOfBoards);
@@ -230,11 +230,11 @@ namespace Utils
                         throw new Exception("i_OpenBoardViaIdentifer error " + Code);
                 }
 
-                // This reuses IP_firmwareVersion, overwriting the DLL version read earlier.
-                Code = PCI3009.i_GetDeviceDriverVersion(ref IP_firmwareVersion);
+                // This reuses version, overwriting the DLL version read earlier.
+                Code = PCI3009.i_GetDeviceDriverVersion(ref version);
                 if (Code != 0)
                     throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + Code);
-                Console.WriteLine("\nDevice driver version: \t" + ((IP_firmwareVersion >> 16) & 0x0000FFFF).ToString("X4") + "-" + (IP_firmwareVersion & 0x0000FFFF).ToString("X4"));
+                Console.WriteLine("\nDevice driver version: \t" + ((version >> 16) & 0x0000FFFF).ToString("X4") + "-" + (version & 0x0000FFFF).ToString("X4"));
             }
             catch (Exception e)
             {

@@ -59,7 +59,7 @@ namespace Utils
         public static byte getConvertTimeUnit()
         {
             byte convertTimeUnit = 0;
-            getParameter<byte>("\nEnter the timing unit :\n\t" + "1" + " -> us\n\t" + "2" + " -> ms\n", ref convertTimeUnit, 1, 2);
+            getParameter<byte>("\nEnter the timing unit :\n\t1 -> us\n\t2 -> ms\n", ref convertTimeUnit, 1, 2);
             return convertTimeUnit;
         }
 
@@ -73,14 +73,14 @@ namespace Utils
         public static byte getAnalogInputMode()
         {
             byte analogInputMode = 0;
-            getParameter<byte>("\nEnter the analog input mode\n\t" + "0" + " -> Single-Ended\n\t" + "1" + " -> Differential\n", ref analogInputMode, 0, 1);
+            getParameter<byte>("\nEnter the analog input mode\n\t0 -> Single-Ended\n\t1 -> Differential\n", ref analogInputMode, 0, 1);
             return analogInputMode;
         }
 
         public static byte getAnalogInputGain(byte channel)
         {
             byte gain = 0;
-            getParameter<byte>("\nEnter the gain for channel " + channel.ToString() + ":\n\t" + "0" + " -> gain 1" + "\n\t" + "1" + " -> gain 2" + "\n\t" + "2" + " -> gain 5\n\t" + "3" + " -> gain 10\n",
+            getParameter<byte>("\nEnter the gain for channel " + channel.ToString() + ":\n\t0 -> gain 1\n\t1 -> gain 2\n\t2 -> gain 5\n\t3 -> gain 10\n",
                                ref gain, 0, 3);
             return gain;
         }

@@ -34,7 +34,7 @@ namespace Utils
                     parameter = (T)Convert.ChangeType(strData, typeof(T));
                     parsed = true;
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
             }
@@ -62,8 +62,8 @@ namespace Utils
 
             byte b_Select = 0;
             getParameter("\nEnter the timing unit :\n" +
-                         "\t" + ((byte)1).ToString() + " -> us\n"+
-                         "\t" + (byte)2 + " -> ms\n", 
+                         "\t1 -> us\n"+
+                         "\t2 -> ms\n", 
                          ref b_Select, (byte)1, (byte)2);
             return b_Select;
 
@@ -71,17 +71,15 @@ namespace Utils
         public static int getConvertTimeValue()
         {
             int w_Select = 0;
-            // The bounds are passed as ushort while w_Select is an int, so T is inferred as int
-            // and both bounds widen to 1 and 65535.
-            getParameter("\nEnter the convert time value: ", ref w_Select, (ushort)1, (ushort)65535);
+            getParameter("\nEnter the convert time value: ", ref w_Select, 1, 65535);
             return w_Select;
         }
         public static byte getAnalogInputMode()
         {
             byte b_Select = 0;
             getParameter("\nEnter the analog input mode\n" +
-                        "\t" + ((byte)0).ToString() + " -> Single-Ended\n" +
-                        "\t" + ((byte)1).ToString() + " -> Differential\n", ref b_Select, (byte)0, (byte)1);
+                        "\t0 -> Single-Ended\n" +
+                        "\t1 -> Differential\n", ref b_Select, (byte)0, (byte)1);
             return b_Select;
 
         }
@@ -90,10 +88,10 @@ namespace Utils
         {
             byte b_Select = 0;
             getParameter("\nEnter the gain for channel " + channel.ToString() + ":\n" +
-                        "\t" + (byte)0 + " -> gain 1\n" +
-                        "\t" + (byte)1 + " -> gain 2\n" +
-                        "\t" + (byte)2 + " -> gain 5\n" +
-                        "\t" + (byte)3 + " -> gain 10\n", ref b_Select, (byte)0, (byte)3);
+                        "\t0 -> gain 1\n" +
+                        "\t1 -> gain 2\n" +
+                        "\t2 -> gain 5\n" +
+                        "\t3 -> gain 10\n", ref b_Select, (byte)0, (byte)3);
             return b_Select;
         }
 
@@ -153,7 +151,7 @@ namespace Utils
         public static bool openBoard(PCI3009_NET.cl_PCI3009 PCI3009)
         {
             byte b_NumberOfBoards;
-            uint dw_BoardVersion;
+            uint dw_Version;
             int i_Error;
             byte b_BoardIndex;
             uint dw_Length;
@@ -179,14 +177,14 @@ namespace Utils
             try
             {
                 b_NumberOfBoards = 0;
-                dw_BoardVersion = 0;
-                i_Error = PCI3009.i_GetDLLVersion(ref dw_BoardVersion);
+                dw_Version = 0;
+                i_Error = PCI3009.i_GetDLLVersion(ref dw_Version);
                 if (i_Error != 0)
                     throw new Exception("i_PCI3009_GetDLLVersion error " + i_Error);
 
                 // The upper and lower 16 bits of the version are printed as two 4-digit hex
                 // groups. For example, 0x00010002 prints "0001-0002".
-                Console.WriteLine("\nDLL version: \t\t" + (((dw_BoardVersion >> 16) & 0xFFFF).ToString("X4") + "-" + ((dw_BoardVersion) & 0xFFFF).ToString("X4")));
+                Console.WriteLine("\nDLL version: \t\t" + (((dw_Version >> 16) & 0xFFFF).ToString("X4") + "-" + ((dw_Version) & 0xFFFF).ToString("X4")));
 
                 // Get the number of installed boards
                 // ++++++++++++++++++++++++++++++++++
@@ -295,11 +293,11 @@ namespace Utils
 
                 //Read the version of the device driver
                 // ++++++++++++++++++++++++++++
-                i_Error = PCI3009.i_GetDeviceDriverVersion(ref dw_BoardVersion);
+                i_Error = PCI3009.i_GetDeviceDriverVersion(ref dw_Version);
                 if (i_Error != 0)
                     throw new Exception("i_PCI3009_GetDeviceDriverVersion error " + i_Error);
 
-                Console.WriteLine("\nDevice driver version: \t" + (((dw_BoardVersion >> 16) & 0xFFFF).ToString("X4") + "-" + ((dw_BoardVersion) & 0xFFFF).ToString("X4")));
+                Console.WriteLine("\nDevice driver version: \t" + (((dw_Version >> 16) & 0xFFFF).ToString("X4") + "-" + ((dw_Version) & 0xFFFF).ToString("X4")));
             }
             catch(Exception e)
             {

@@ -13,8 +13,6 @@ namespace Read1SSI
         {
             int ret = 0;
 
-            byte board_no = 0;               // PCI-3009 card number (0 to total number of PCI-3009 cards in the system - 1)                            
-
             byte reading_done = 0;   // Reading done
             byte ssi = 0;                    // Selected SSI 
             byte profileLength = 0;          // SSI profile length (in bits)
@@ -23,7 +21,7 @@ namespace Read1SSI
             long outputClock = 0;            // SSI output clock (in Hz)
             long position = 0;               // SSI position data (in LSB)
             long turnCounter = 0;            // SSI turn counter data (in LSB)
-            byte m_BGC = 0;                  // SSI BGC counting mode
+            byte countingMode = 0;           // SSI binary/Gray counting mode
             string str;
 
             cl_PCI3009 PCI3009 = new cl_PCI3009();
@@ -75,12 +73,12 @@ namespace Read1SSI
                 do
                 {
                     str = System.Console.ReadLine();
-                    try { m_BGC = System.Convert.ToByte(str); } catch (Exception) { m_BGC = byte.MaxValue; }
-                } while ((m_BGC < 0) || (m_BGC > 1));
+                    try { countingMode = System.Convert.ToByte(str); } catch (Exception) { countingMode = byte.MaxValue; }
+                } while ((countingMode < 0) || (countingMode > 1));
 
                 // ret keeps the init result. A non-zero code is printed by the switch and then
                 // stops counter selection and reading.
-                ret = PCI3009.i_InitSSI(profileLength, positionLength, numberOfTurns, outputClock, m_BGC);
+                ret = PCI3009.i_InitSSI(profileLength, positionLength, numberOfTurns, outputClock, countingMode);
 
                 switch (ret)
                 {

@@ -61,7 +61,7 @@ namespace Utils
             byte unit = 0;
             // The (byte) casts only print the digits 1 and 2; they do not change what the prompt
             // accepts.
-            getParameter<byte>("\nEnter the timing unit :\n\t"+(byte)1+" -> us\n\t"+(byte)2+" -> ms\n", ref unit, 1, 2);
+            getParameter<byte>("\nEnter the timing unit :\n\t1 -> us\n\t2 -> ms\n", ref unit, 1, 2);
             return unit;
         }
         public static int getConvertTimeValue()
@@ -76,14 +76,14 @@ namespace Utils
         public static byte getAnalogInputMode()
         {
             byte mode = 0;
-            getParameter<byte>("\nEnter the analog input mode\n\t"+(byte)0+" -> Single-Ended\n\t"+(byte)1+" -> Differential\n", ref mode, 0, 1);
+            getParameter<byte>("\nEnter the analog input mode\n\t0 -> Single-Ended\n\t1 -> Differential\n", ref mode, 0, 1);
             return mode;
         }
 
         public static byte getAnalogInputGain(byte channel)
         {
             byte gain = 0;
-            getParameter<byte>("\nEnter the gain for channel "+channel+":\n\t"+(byte)0+" -> gain 1\n\t"+(byte)1+" -> gain 2\n\t"+(byte)2+" -> gain 5\n\t"+(byte)3+" -> gain 10\n", ref gain, 0, 3);
+            getParameter<byte>("\nEnter the gain for channel "+channel+":\n\t0 -> gain 1\n\t1 -> gain 2\n\t2 -> gain 5\n\t3 -> gain 10\n", ref gain, 0, 3);
             return gain;
         }
 
@@ -163,11 +163,11 @@ namespace Utils
 
                 System.Console.WriteLine("\nNumber of boards = " + n_board);
 
-                byte b = 0;                                    // Board index (0 to total number of PCI-3009 boards - 1)                                        
-                uint t = 50;                                   // Length of identifier chaine
-                // One byte is added beyond t to leave room for a terminating byte in the
-                // identifier buffer.
-                byte[] identifier = new byte[(t + 1)];             // Identifier of the card 
+                byte boardIndex = 0;                               // Board index (0 to total number of PCI-3009 boards - 1)                                        
+                uint identifierLength = 50;                        // Length of identifier chaine
+                // One byte is added beyond identifierLength to leave room for a terminating byte in
+                // the identifier buffer.
+                byte[] identifier = new byte[(identifierLength + 1)]; // Identifier of the card 
                 uint ui_Number = 0;                                // Logical UI number of the corresponding board (To be defined by user, Default number is 0)
                 uint device_Number = 0;                            // The device (slot) number, to be read at board reset (hardware setting)
                 uint bus_Number = 0;                               // The bus number the board is on
@@ -181,10 +181,10 @@ namespace Utils
                 // board to open.
                 for (index = 0; index < n_board; index++)
                 {
-                    b = (byte)index;
+                    boardIndex = (byte)index;
                     // Retrieves information on selected board
                     ret = PCI3009.i_GetBoardInformation(
-                        b, t, identifier,
+                        boardIndex, identifierLength, identifier,
                         ref ui_Number, ref device_Number, ref bus_Number,
                         ref base_address_0, ref base_address_1, ref base_address_2, ref base_address_3,
                         ref interrupt_line, ref moduleConfiguration, ref revision);
@@ -195,7 +195,7 @@ namespace Utils
                     }
 
                     // Display board informations
-                    System.Console.WriteLine("\nBoard index:\t\t" + b);                      // Board index (0 to total number of PCI-3009 boards - 1)
+                    System.Console.WriteLine("\nBoard index:\t\t" + boardIndex);                      // Board index (0 to total number of PCI-3009 boards - 1)
                     System.Console.WriteLine("Identifier:\t\t" +
                         System.Text.Encoding.ASCII.GetString(identifier));
                     System.Console.WriteLine("Base address 0:\t\t0x" + base_address_0.ToString("X"));

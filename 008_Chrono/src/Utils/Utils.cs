@@ -53,7 +53,7 @@ namespace Utils
         public static byte getConvertTimeUnit()
         {
             byte timing = 0;
-            getParameter<byte>("\nEnter the timing unit :\n\t" + "1" + " -> us\n\t" + "2" + " -> ms\n", ref timing, 1, 2);
+            getParameter<byte>("\nEnter the timing unit :\n\t1 -> us\n\t2 -> ms\n", ref timing, 1, 2);
             return timing;
         }
 
@@ -67,27 +67,21 @@ namespace Utils
         public static byte getAnalogInputMode()
         {
             byte mode = 0;
-            getParameter<byte>("\nEnter the analog input mode\n\t" + "0" + " -> Single-Ended\n\t" + "1" + " -> Differential\n", ref mode, 0, 1);
+            getParameter<byte>("\nEnter the analog input mode\n\t0 -> Single-Ended\n\t1 -> Differential\n", ref mode, 0, 1);
             return mode;
         }
 
         public static byte getAnalogInputGain(byte channel)
         {
-            byte range = 0;
-            getParameter<byte>("\nEnter the gain for channel " + channel + ":\n\t"+ "0"   +
-                                                           " -> gain 1\n\t" + "1"   +
-                                                           " -> gain 2\n\t" + "2"   +
-                                                           " -> gain 5\n\t" + "3"  + 
-                                                           " -> gain 10\n", ref range, 0, 3);
-            return range;
+            byte gain = 0;
+            getParameter<byte>("\nEnter the gain for channel " + channel + ":\n\t0 -> gain 1\n\t1 -> gain 2\n\t2 -> gain 5\n\t3 -> gain 10\n", ref gain, 0, 3);
+            return gain;
         }
 
         public static byte getAnalogInputPolarity(byte channel)
         {
             byte polarity = 0;
-            getParameter<byte>("\nEnter the analog input mode for channel " + channel + "\n\t" +
-                      "0" + " -> Bipolar\n\t" +
-                      "1" + " -> Unipolar\n", ref polarity, 0, 1);
+            getParameter<byte>("\nEnter the analog input mode for channel " + channel + "\n\t0 -> Bipolar\n\t1 -> Unipolar\n", ref polarity, 0, 1);
 
             return polarity;
         }

@@ -28,7 +28,7 @@ namespace Utils
                     parameter = (T)Convert.ChangeType(input, typeof(T));
                     parsed = true;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             } while (!parsed || !((parameter.CompareTo(low) >= 0) && (parameter.CompareTo(high) <= 0)));
@@ -46,11 +46,11 @@ namespace Utils
 
         public static byte getInterruptMode()
         {
-            byte analogpolarity = 0;
+            byte interruptMode = 0;
             getParameter<byte>("\nDo you want to enable/disable interrupt:\n" +
                 "\t0 -> Disabled\n" +
-                "\t1 -> Enabled\n", ref analogpolarity, 0, 1);
-            return analogpolarity;
+                "\t1 -> Enabled\n", ref interruptMode, 0, 1);
+            return interruptMode;
         }
 
 
@@ -59,8 +59,8 @@ namespace Utils
         {
             byte timeUnit = 0;
             getParameter<byte>("\nEnter the timing unit :\n" +
-                                "\t" + ((byte)1).ToString() + " -> us\n" +
-                                "\t" + (byte)2 + " -> ms\n", ref timeUnit, 1, 2);
+                                "\t1 -> us\n" +
+                                "\t2 -> ms\n", ref timeUnit, 1, 2);
             return timeUnit;
 
         }

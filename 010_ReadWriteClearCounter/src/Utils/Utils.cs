@@ -98,9 +98,7 @@ namespace Utils
         public static int getConvertTimeValue()
         {
             int value = 0;
-            // T is inferred from the ref argument as int, so the UInt16 bounds are widened to int
-            // and the range is 1 to 65535.
-            getParameter("\nEnter the convert time value: ", ref value, (UInt16)1, (UInt16)65535);
+            getParameter("\nEnter the convert time value: ", ref value, 1, 65535);
             return value;
         }
 

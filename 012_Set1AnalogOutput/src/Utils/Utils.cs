@@ -81,9 +81,7 @@ namespace Utils
         {
             // Starting outside 1 to 2 forces the operator to make a valid choice.
             byte convertTimeUnit = 0;
-            getParameter<byte>("\nEnter the timing unit :\n\t" + (byte)1
-                            + " -> us\n\t" + (byte)2
-                            + " -> ms\n", ref convertTimeUnit, 1, 2);
+            getParameter<byte>("\nEnter the timing unit :\n\t1 -> us\n\t2 -> ms\n", ref convertTimeUnit, 1, 2);
             return convertTimeUnit;
         }
 
@@ -95,7 +93,7 @@ namespace Utils
         {
             int convertTimeValue = 0;
             // Valid values are 1 to 65535, so a valid value fits in an unsigned 16-bit field.
-            getParameter<int>("\nEnter the convert time value: ", ref convertTimeValue, 1, (int)ushort.MaxValue);
+            getParameter<int>("\nEnter the convert time value: ", ref convertTimeValue, 1, ushort.MaxValue);
             return convertTimeValue;
         }
 
@@ -106,9 +104,7 @@ namespace Utils
         public static byte getAnalogInputMode()
         {
             byte analogInputMode = 0;
-            getParameter<byte>("\nEnter the analog input mode\n\t" + (byte)0
-                        + " -> Single-Ended\n\t" + (byte)1
-                        + " -> Differential\n", ref analogInputMode, 0, 1);
+            getParameter<byte>("\nEnter the analog input mode\n\t0 -> Single-Ended\n\t1 -> Differential\n", ref analogInputMode, 0, 1);
             return analogInputMode;
         }
 
@@ -120,12 +116,7 @@ namespace Utils
         {
             // Codes 0 to 3 select gains 1, 2, 5 and 10. Unparseable input is taken as code 0.
             byte analogInputGain = 0;
-            getParameter<byte>("\nEnter the gain for channel " + channel + ":\n\t"
-                          + (byte)0
-                          + " -> gain 1\n\t" + (byte)1
-                          + " -> gain 2\n\t" + (byte)2
-                          + " -> gain 5\n\t" + (byte)3
-                          + " -> gain 10\n", ref analogInputGain, 0, 3);
+            getParameter<byte>("\nEnter the gain for channel " + channel + ":\n\t0 -> gain 1\n\t1 -> gain 2\n\t2 -> gain 5\n\t3 -> gain 10\n", ref analogInputGain, 0, 3);
             return analogInputGain;
         }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Xml.Serialization;
 using PCI3009_NET;
 using Utils;
 

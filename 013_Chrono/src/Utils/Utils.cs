@@ -44,8 +44,7 @@ namespace Utils
         public static byte getInterruptMode()
         {
             byte ret = 0;
-            getParameter("\nDo you want to enable/disable interrupt:\n\t" + (byte)0 + " -> Disabled\n\t" +
-                                                                             (byte)1 + " -> Enabled\n", ref ret, (byte)0, (byte)1);
+            getParameter("\nDo you want to enable/disable interrupt:\n\t0 -> Disabled\n\t1 -> Enabled\n", ref ret, (byte)0, (byte)1);
             return ret;
         }
         
@@ -53,8 +52,7 @@ namespace Utils
         {
             byte ret = 0;
 
-            getParameter("\nEnter the timing unit :\n\t" + (byte)1 + " -> us\n\t" +
-                                                           (byte)2 + " -> ms\n", ref ret, (byte)1, (byte)2);
+            getParameter("\nEnter the timing unit :\n\t1 -> us\n\t2 -> ms\n", ref ret, (byte)1, (byte)2);
             return ret;
         }
 
@@ -71,8 +69,7 @@ namespace Utils
         {
             byte ret = 0;
 
-            getParameter("\nEnter the analog input mode\n\t" + (byte)0 + " -> Single-Ended\n\t" +
-                                   (byte)1 + " -> Differential\n", ref ret, (byte)0, (byte)1);
+            getParameter("\nEnter the analog input mode\n\t0 -> Single-Ended\n\t1 -> Differential\n", ref ret, (byte)0, (byte)1);
 
             return ret;
         }
@@ -81,18 +78,14 @@ namespace Utils
         {
             byte ret = 0;
 
-            getParameter("\nEnter the gain for channel " + channel + ":\n\t" + (byte)0 + " -> gain 1\n\t" +
-                                                                             (byte)1 + " -> gain 2\n\t" +
-                                                                             (byte)2 + " -> gain 5\n\t" +
-                                                                             (byte)3 + " -> gain 10\n", ref ret, (byte)0, (byte)3);
+            getParameter("\nEnter the gain for channel " + channel + ":\n\t0 -> gain 1\n\t1 -> gain 2\n\t2 -> gain 5\n\t3 -> gain 10\n", ref ret, (byte)0, (byte)3);
             return ret;
         }
 
         public static byte getAnalogInputPolarity(byte channel)
         {
             byte ret = 0;
-            getParameter("\nEnter the analog input mode for channel " + channel + "\n\t" + (byte)0 + " -> Bipolar\n\t" +
-                                                                                             (byte)1 + " -> Unipolar\n", ref ret, (byte)0, (byte)1);
+            getParameter("\nEnter the analog input mode for channel " + channel + "\n\t0 -> Bipolar\n\t1 -> Unipolar\n", ref ret, (byte)0, (byte)1);
             return ret;
         }
 
@@ -109,13 +102,13 @@ namespace Utils
             moduleConfiguration = (moduleConfiguration >> 16) & 0xffff;
             switch (moduleConfiguration)
             {
-                case 21315:
+                case 0x5343:
                     return "Incremental counter";
-                case 21321:
+                case 0x5349:
                     return "SSI";
-                case 17481:
+                case 0x4449:
                     return "Digital IO";
-                case 17224:
+                case 0x4348:
                     return "Chronometer";
                 default:
                     return "Unknown module";
@@ -183,10 +176,10 @@ namespace Utils
                 Console.WriteLine("\nNumber of boards = " + nbBoard);
 
                 byte boardIndex = 0;
-                uint whichInfo = 50;
-                // One byte beyond whichInfo is allocated; trailing unused bytes are still decoded
-                // and printed by the ASCII conversion below.
-                byte[] boardID = new byte[whichInfo + 1];
+                uint identifierSize = 50;
+                // One byte beyond identifierSize is allocated; trailing unused bytes are still
+                // decoded and printed by the ASCII conversion below.
+                byte[] boardID = new byte[identifierSize + 1];
                 uint UI_Nr = 0;
                 uint device_Nr = 0;
                 uint bus_Nr = 0;
@@ -202,7 +195,7 @@ namespace Utils
                 {
                     boardIndex = (byte)i;
                     ret = PCI3009.i_GetBoardInformation(  boardIndex
-                                                        , whichInfo
+                                                        , identifierSize
                                                         , boardID
                                                         , ref UI_Nr
                                                         , ref device_Nr
