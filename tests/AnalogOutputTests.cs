@@ -28,6 +28,8 @@ namespace PCI3009.Tests
                 string screen = board.Run("SetMoreAnalogOutputs.exe", "0\n0\nten\n0\n1024\n2048\n4095\n");
                 Assert.Contains("i_AnalogOutputWriteMoreChannels OK", screen);
                 Assert.Contains("i_CloseBoard OK", screen);
+                // the board's module configuration is named, as in every other sample
+                Assert.Contains("Module configuration:\tIncremental counter", screen);
                 Assert.Equal("ao 0 0 -10.00\nao 1 1024 -5.00\nao 2 2048 0.00\nao 3 4095 10.00\n", board.Outputs);
             }
         }

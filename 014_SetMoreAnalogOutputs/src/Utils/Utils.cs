@@ -117,9 +117,9 @@ namespace Utils
             // Only the upper 16 bits select the module type; the lower 16 bits are printed as two
             // version characters by the caller.
             moduleConfiguration = (moduleConfiguration >> 16) & 0xFFFF;
-            if (moduleConfiguration == 0x533B)
+            if (moduleConfiguration == 0x5343)
                 return "Incremental counter";
-            else if (moduleConfiguration == 0x5341)
+            else if (moduleConfiguration == 0x5349)
                 return "SSI";
             else if (moduleConfiguration == 0x4449)
                 return "Digital IO";
